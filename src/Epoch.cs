@@ -1,0 +1,30 @@
+using System;
+using UnityEngine;
+
+public static class Epoch
+{
+	/// <summary>
+	/// Whole seconds since the Unix epoch in UTC, truncated to int.
+	/// </summary>
+	public static int Current()
+	{
+		DateTime dateTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		int result = (int)(DateTime.UtcNow - dateTime).TotalSeconds;
+		return result;
+	}
+
+	/// <summary>
+	/// Returns the absolute difference, so a t1 in the future still gives a positive count.
+	/// </summary>
+	public static int SecondsElapsed(int t1)
+	{
+		int value = Current() - t1;
+		return Mathf.Abs(value);
+	}
+
+	public static int SecondsElapsed(int t1, int t2)
+	{
+		int value = t1 - t2;
+		return Mathf.Abs(value);
+	}
+}

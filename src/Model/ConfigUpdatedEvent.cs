@@ -1,0 +1,11 @@
+using UnityEngine.Events;
+
+namespace Model
+{
+	/// <summary>
+	/// Parameterless event raised when the config changes.
+	/// </summary>
+	public class ConfigUpdatedEvent : UnityEvent
+	{
+	}
+}

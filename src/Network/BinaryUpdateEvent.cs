@@ -1,0 +1,11 @@
+using UnityEngine.Events;
+
+namespace Network
+{
+    /// <summary>
+    /// Raised when the server needs a newer app binary than this build.
+    /// </summary>
+    public class BinaryUpdateEvent : UnityEvent
+    {        
+    }
+}
