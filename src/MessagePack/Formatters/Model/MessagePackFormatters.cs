@@ -10,7 +10,7 @@ namespace MessagePack.Formatters.Model {
     /// Formats LangUser as a three-entry map keyed by string names, so the reader matches fields by
     /// name, not by position, and the written order carries no meaning.
     /// </summary>
-    public sealed class LangUserFormatter : global::MessagePack.IMessagePackFormatter<global::Model.LangUser>
+    public sealed class LangUserFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::Model.LangUser>
     {
         /// <summary>
         /// Maps each key name read from the wire to its case number in Deserialize; the numbers
@@ -137,7 +137,7 @@ namespace MessagePack.Formatters.Model {
     /// Formats RemoteUserData as a twelve-entry string-keyed map; a null object is written and read
     /// as nil.
     /// </summary>
-    public sealed class RemoteUserDataFormatter : global::MessagePack.IMessagePackFormatter<global::Model.RemoteUserData>
+    public sealed class RemoteUserDataFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::Model.RemoteUserData>
     {
         readonly global::MessagePack.Internal.AutomataDictionary ____keyMapping;
         readonly byte[][] ____stringByteKeys;
@@ -337,7 +337,7 @@ namespace MessagePack.Formatters.Model {
     /// Formats LocalUserData as a twenty-entry string-keyed map; a null object is written and read
     /// as nil.
     /// </summary>
-    public sealed class LocalUserDataFormatter : global::MessagePack.IMessagePackFormatter<global::Model.LocalUserData>
+    public sealed class LocalUserDataFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::Model.LocalUserData>
     {
         readonly global::MessagePack.Internal.AutomataDictionary ____keyMapping;
         readonly byte[][] ____stringByteKeys;
@@ -607,7 +607,7 @@ namespace MessagePack.Formatters.Model {
     /// The outer record that wraps the local and remote parts; each part is written through its own
     /// formatter and may be nil.
     /// </summary>
-    public sealed class UserDataFormatter : global::MessagePack.IMessagePackFormatter<global::Model.UserData>
+    public sealed class UserDataFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::Model.UserData>
     {
         readonly global::MessagePack.Internal.AutomataDictionary ____keyMapping;
         readonly byte[][] ____stringByteKeys;
