@@ -1,0 +1,36 @@
+// Stand-in for the AWS SDK for Unity (namespace Amazon.Runtime): a plain stand-in, no real AWS.
+using System;
+
+namespace Amazon.Runtime
+{
+    /// <summary>Callback of every asynchronous service call, as in the SDK for Unity.</summary>
+    public delegate void AmazonServiceCallback<TRequest, TResponse>(AmazonServiceResult<TRequest, TResponse> result);
+
+    /// <summary>Outcome of one call: Response when it worked, Exception when it did not.</summary>
+    public class AmazonServiceResult<TRequest, TResponse>
+    {
+        public TRequest Request { get; }
+        public TResponse Response { get; }
+        public Exception Exception { get; }
+
+        public AmazonServiceResult(TRequest request, TResponse response, Exception exception)
+        {
+            Request = request;
+            Response = response;
+            Exception = exception;
+        }
+    }
+
+    /// <summary>An error answered by the service (the stand-in: the server failed or the object
+    /// does not exist).</summary>
+    public class AmazonServiceException : Exception
+    {
+        public string ErrorCode { get; }
+
+        public AmazonServiceException(string message, Exception innerException = null, string errorCode = null)
+            : base(message, innerException)
+        {
+            ErrorCode = errorCode;
+        }
+    }
+}
