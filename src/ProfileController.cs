@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Stores;
 using DG.Tweening;
 using Model;
 

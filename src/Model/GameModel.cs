@@ -627,7 +627,7 @@ namespace Model
     public void ObtainCigarette(Cigarette cigarette)
     {
       _groundCigarettes.Remove(cigarette);
-      if (cigarette.Type == CigaretteType.Sc)
+      if (cigarette.Type == CigaretteType.Bad)
       {
         ModelManager.GetData<UserModel>().AddSC(1);
       }

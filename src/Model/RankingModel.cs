@@ -1,4 +1,3 @@
-using SaveData;
 
 namespace Model
 {

@@ -216,6 +216,7 @@ namespace Model {
 			Debug.Log("OnInitialized: PASS");
 			m_StoreController = controller;
 			m_StoreExtensionProvider = extensions;
+			IAPInitialized.Invoke();
 		}
 
 		//初期化失敗

@@ -340,4 +340,34 @@ namespace Network
         [Newtonsoft.Json.JsonProperty(PropertyName = "endpointARN")]
         public string EndpointARN;
     }
+
+    public struct GetPlayerRankingRequestData
+    {
+    }
+
+    public struct StartDataTransferRequestData
+    {
+    }
+
+    public struct UnregisterNotificationRequestData
+    {
+    }
+
+    public struct UnregisterNotificationResponseData
+    {
+        [Newtonsoft.Json.JsonProperty(PropertyName = "success")]
+        public bool Success;
+    }
+
+    public struct SetNicknameResponseData
+    {
+        [Newtonsoft.Json.JsonProperty(PropertyName = "success")]
+        public bool Success;
+    }
+
+    public struct ReportContentsResponseData
+    {
+        [Newtonsoft.Json.JsonProperty(PropertyName = "success")]
+        public bool Success;
+    }
 }
