@@ -525,7 +525,14 @@ namespace UnityEngine
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     bool serialized = (f.IsPublic && !f.IsNotSerialized) || f.IsDefined(typeof(SerializeField), false);
-                    if (!serialized || typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+                    if (!serialized || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+                    if (f.GetValue(from) is Events.UnityEventBase ev)
+                    {
+                        if (f.GetValue(to) is Events.UnityEventBase fresh)
+                            foreach (var call in ev.persistentCalls)
+                                fresh.AddPersistentListener((Object)Map(call.Target, map), call.MethodName, call.Argument);
+                        continue;
+                    }
                     f.SetValue(to, Map(f.GetValue(from), map));
                 }
         }

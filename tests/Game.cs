@@ -1,0 +1,81 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Loader;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
+
+namespace Tests
+{
+    /// <summary>One player's device: the host's session, run in its own load context so that each
+    /// game has its own static state, fed command lines as a player types them.</summary>
+    public sealed class Game
+    {
+        readonly object session;
+        readonly MethodInfo execute;
+        readonly StringWriter output = new StringWriter();
+        readonly Context context = new Context();
+        public readonly string Data;
+        public readonly string Server;
+
+        public Game(string server = null, string data = null, params string[] options)
+        {
+            Server = server ?? NewFolder();
+            Data = data ?? NewFolder();
+            var host = context.LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, "Host.dll"));
+            var type = host.GetType("Host.Session");
+            session = Activator.CreateInstance(type, new[] { new[] { "--data", Data, "--server", Server }.Concat(options).ToArray(), (object)output });
+            execute = type.GetMethod("Execute");
+        }
+
+        public static string NewFolder()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "sekkyou-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        /// <summary>Runs the commands, one a line, and returns what they printed.</summary>
+        public string Run(string script)
+        {
+            int start = output.GetStringBuilder().Length;
+            foreach (var line in script.Split('\n'))
+                execute.Invoke(session, new object[] { line });
+            return output.ToString().Substring(start);
+        }
+
+        /// <summary>The last `screen` of a run's output.</summary>
+        public string Screen() => Run("screen");
+
+        /// <summary>A test's own call into a stand-in of this game, e.g. the store's TestStore.Pay.</summary>
+        public object Call(string type, string method, params object[] args) =>
+            context.Assemblies.Select(a => a.GetType(type)).First(t => t != null).GetMethod(method).Invoke(null, args);
+
+        /// <summary>Replaces keys of the server stand-in's shipped config with a config file in its folder.</summary>
+        public static void Configure(string server, object changes)
+        {
+            var config = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameServer", "config.json")));
+            config.Merge(JObject.FromObject(changes));
+            File.WriteAllText(Path.Combine(server, "config.json"), config.ToString());
+        }
+
+        /// <summary>Edits the server stand-in's saved state.</summary>
+        public static void EditState(string server, Action<JObject> edit)
+        {
+            var path = Path.Combine(server, "state.json");
+            var state = JObject.Parse(File.ReadAllText(path));
+            edit(state);
+            File.WriteAllText(path, state.ToString());
+        }
+
+        class Context : AssemblyLoadContext
+        {
+            protected override Assembly Load(AssemblyName name)
+            {
+                var path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
+                return File.Exists(path) ? LoadFromAssemblyPath(path) : null;
+            }
+        }
+    }
+}
