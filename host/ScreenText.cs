@@ -34,8 +34,10 @@ namespace Host
             sb.AppendLine("banner: " + (GoogleMobileAds.Api.AdScreen.BannerShown ? "shown" : "hidden"));
             if (GoogleMobileAds.Api.AdScreen.Showing != null) sb.AppendLine("ad on screen: " + GoogleMobileAds.Api.AdScreen.Showing);
             foreach (var url in UnityEngine.Application.OpenedURLs) sb.AppendLine("url opened: " + url);
-            foreach (var n in LocalNotification.Scheduled) sb.AppendLine($"notification: {n}");
-            foreach (var share in NativeShare.Shared) sb.AppendLine($"shared: {share}");
+            foreach (var n in LocalNotification.Scheduled.Values.OrderBy(n => n.Id))
+                sb.AppendLine($"notification {n.Id} in {n.DelayMs / 1000}s: \"{n.Title}\" \"{n.Message}\"");
+            foreach (var share in NativeShare.Shared)
+                sb.AppendLine($"shared: \"{share.Subject}\" \"{share.Text}\" {share.MimeType} {share.File}");
             foreach (var saved in NativeGallery.Saved) sb.AppendLine($"saved to gallery: {saved}");
             return sb.ToString();
         }
@@ -50,9 +52,9 @@ namespace Host
             {
                 var call = button.onClick.PersistentCalls.FirstOrDefault();
                 var labels = o.GetComponentsInChildren<Text>().Select(t => t.text).Where(t => t != "").ToList();
-                sb.Append($"  button {call?.Target.GetType().Name}.{call?.MethodName}{(call?.Argument == null ? "" : " " + call.Argument)}");
+                sb.Append(call == null ? $"  button {o.name}" : $"  button {call.Target.GetType().Name}.{call.MethodName}{(call.Argument == null ? "" : " " + call.Argument)}");
                 if (labels.Count > 0) sb.Append($" \"{string.Join(" ", labels)}\"");
-                sb.AppendLine(s.CanTap(button) ? "" : button.interactable ? " (covered)" : " (disabled)");
+                sb.AppendLine(s.WhyNot(button) is string why ? $" ({why})" : "");
                 return;
             }
             if (o.GetComponent<InputField>() is InputField input)

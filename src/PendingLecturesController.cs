@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Model;
+using Network;
 using UnityEngine.Events;
 
 /// <summary>

@@ -341,6 +341,10 @@ namespace Network
         public string EndpointARN;
     }
 
+    public struct LoginRequestData
+    {
+    }
+
     public struct GetPlayerRankingRequestData
     {
     }

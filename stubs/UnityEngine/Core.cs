@@ -317,7 +317,7 @@ namespace UnityEngine
             Time.frameCount++;
             Input.BeginFrame();
 
-            while (posted.TryDequeue(out var a)) Guard(a);
+            for (int n = posted.Count; n > 0 && posted.TryDequeue(out var a); n--) Guard(a);
             for (int pass = 0; pass < 4; pass++)
             {
                 var pending = behaviours.Where(b => !b.started && b.awoken && b.enabled && !b.destroyed && b.gameObject.activeInHierarchy).ToList();

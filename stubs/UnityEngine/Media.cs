@@ -151,7 +151,7 @@ namespace UnityEngine
         [SerializeField] List<AnimationClip> clips = new List<AnimationClip>();
         AnimationClip current;
         float t;
-        bool started;
+        bool sampled;
 
         public bool isPlaying => current != null;
         public string PlayingClip => current?.name;
@@ -174,7 +174,7 @@ namespace UnityEngine
             }
             current = c;
             t = 0;
-            started = false;
+            sampled = false;
             return true;
         }
 
@@ -187,9 +187,9 @@ namespace UnityEngine
             float from = t;
             t += Time.deltaTime;
             foreach (var e in c.events.ToArray())
-                if ((e.time > from || (!started && e.time == 0)) && e.time <= t && current == c)
+                if ((e.time > from || (!sampled && e.time == 0)) && e.time <= t && current == c)
                     gameObject.SendMessage(e.functionName);
-            started = true;
+            sampled = true;
             if (current == c && t >= c.length) current = null;
         }
     }
