@@ -29,8 +29,8 @@ namespace Host
                 sb.AppendLine($"[{panel.name}]");
                 Dump(s, panel, panel, sb);
             }
-            var playing = s.Sounds.Where(p => p.Value.isPlaying).Select(p => p.Key).ToList();
-            if (playing.Count > 0) sb.AppendLine("audio: " + string.Join(", ", playing));
+            var music = s.Sounds.Where(p => p.Key.EndsWith("bgm") && p.Value.isPlaying).Select(p => p.Key).ToList();
+            if (music.Count > 0) sb.AppendLine("music: " + string.Join(", ", music));
             sb.AppendLine("banner: " + (GoogleMobileAds.Api.AdScreen.BannerShown ? "shown" : "hidden"));
             if (GoogleMobileAds.Api.AdScreen.Showing != null) sb.AppendLine("ad on screen: " + GoogleMobileAds.Api.AdScreen.Showing);
             foreach (var url in UnityEngine.Application.OpenedURLs) sb.AppendLine("url opened: " + url);

@@ -52,6 +52,15 @@ namespace Tests
         public object Call(string type, string method, params object[] args) =>
             context.Assemblies.Select(a => a.GetType(type)).First(t => t != null).GetMethod(method).Invoke(null, args);
 
+        static JObject texts;
+
+        /// <summary>A text of the master data as the player reads it (ja unless asked).</summary>
+        public static string Text(string key, string lang = "ja")
+        {
+            texts ??= (JObject)JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Tuning.json")))["texts"];
+            return (string)texts[key][lang];
+        }
+
         /// <summary>Replaces keys of the server stand-in's shipped config with a config file in its folder.</summary>
         public static void Configure(string server, object changes)
         {

@@ -95,8 +95,10 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public float volume = 1;
+        public bool playOnAwake;
         public bool isPlaying { get; private set; }
         bool paused;
+        void OnEnable() { if (playOnAwake) Play(); }
         public void Play() { isPlaying = true; paused = false; }
         public void Stop() { isPlaying = false; paused = false; }
         public void Pause() { if (isPlaying) { isPlaying = false; paused = true; } }
