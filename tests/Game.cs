@@ -45,6 +45,49 @@ namespace Tests
             return output.ToString().Substring(start);
         }
 
+        /// <summary>A returning player at home: made by a first launch, then aged past the
+        /// tutorial on the server (xp 20 is level 3, past every feature's first talk) and started
+        /// again; the welcome talk is heard out. Set configs before this.</summary>
+        public static Game Player(string server = null, int xp = 20, int hc = 30)
+        {
+            var first = new Game(server);
+            first.Run("wait 1.5");
+            Age(first.Server, first.Data, p => { p["xp"] = xp; p["hc"] = hc; });
+            var game = first.Restart();
+            game.Run("wait 1.5\ntap TitleScene.OnStartClicked\nwait 1");
+            game.Listen();
+            return game;
+        }
+
+        /// <summary>Another start of the app on this device (a new process).</summary>
+        public Game Restart() => new Game(Server, Data);
+
+        /// <summary>Makes this device's player two hours old on the server and applies changes.</summary>
+        public static void Age(string server, string data, Action<JObject> change = null)
+        {
+            var id = File.ReadAllText(Path.Combine(data, "cognito_identity")).Trim();
+            EditState(server, state =>
+            {
+                var player = (JObject)state["players"][(string)state["identities"][id]];
+                player["createdAt"] = (long)player["createdAt"] - 7200;
+                change?.Invoke(player);
+            });
+        }
+
+        /// <summary>Hears the ojisan's talk out: each line typed, then a touch; returns the screens.</summary>
+        public string Listen(int lines = 8)
+        {
+            var heard = "";
+            for (int i = 0; i < lines; i++)
+            {
+                var screen = Run("wait 1.5\nscreen");
+                if (!screen.Contains("ojisan says:")) break;
+                heard += screen;
+                Run("touch");
+            }
+            return heard;
+        }
+
         /// <summary>The last `screen` of a run's output.</summary>
         public string Screen() => Run("screen");
 
