@@ -38,7 +38,7 @@ namespace Model
 
       // _syncedAt starts at 0, so every object reports due on the first check. Reset pushes the
       // next due time out by the interval from now.
-      return ServerTime.Now() >= _syncedAt + _interval;
+      return ServerTime.Now() >= _syncedAt + (long)_interval;
     }
 
     public void Reset()
