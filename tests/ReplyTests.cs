@@ -177,10 +177,10 @@ namespace Tests
         [Fact]
         public void SyncObjectIsDueAtFirstThenAfterItsIntervalAndOnlyWhileItsGateIsOpen()
         {
-            var minute = new SyncObject(60);
-            Assert.True(minute.RequireSync());
-            minute.Reset();
-            Assert.False(minute.RequireSync());
+            var fiveSeconds = new SyncObject(5);
+            Assert.True(fiveSeconds.RequireSync());
+            fiveSeconds.Reset();
+            Assert.False(fiveSeconds.RequireSync());
 
             bool open = false;
             var gated = new SyncObject(0, () => open);
