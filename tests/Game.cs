@@ -108,7 +108,7 @@ namespace Tests
         public static void Configure(string server, object changes)
         {
             var config = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameServer", "config.json")));
-            config.Merge(JObject.FromObject(changes));
+            foreach (var key in JObject.FromObject(changes).Properties()) config[key.Name] = key.Value;
             File.WriteAllText(Path.Combine(server, "config.json"), config.ToString());
         }
 
