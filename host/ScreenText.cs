@@ -29,6 +29,9 @@ namespace Host
                 sb.AppendLine($"[{panel.name}]");
                 Dump(s, panel, panel, sb);
             }
+            // The lecture animation that the reaction and claim panels show: the simulator's texts.
+            if (s.Game.GetComponentInChildren<SekkyouSimulator>() is SekkyouSimulator sim && sim.IsPlaying())
+                sb.AppendLine("lecture playing: " + string.Join(" ", sim.GetComponentsInChildren<Text>().Where(t => t.text != "").Select(t => $"\"{t.text}\"")));
             var music = s.Sounds.Where(p => p.Key.EndsWith("bgm") && p.Value.isPlaying).Select(p => p.Key).ToList();
             if (music.Count > 0) sb.AppendLine("music: " + string.Join(", ", music));
             sb.AppendLine("banner: " + (GoogleMobileAds.Api.AdScreen.BannerShown ? "shown" : "hidden"));
