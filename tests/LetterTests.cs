@@ -19,7 +19,7 @@ namespace Tests
                 ojisanActions = new { idle = 0, smoke = 1, pokipoki = 0, conversation = 0, matchLetter = 0, cigarette = 0 },
                 bootupInterstitialRate = 0,
                 dailyNews = 0,
-                startPurchases = purchases,
+                startPurchases = new[] { 1, 101, 201 }.Concat(purchases),
             });
             return server;
         }
