@@ -47,13 +47,6 @@ public class NotificationManager : MonoBehaviour
             return;
         }
 
-        int timeTillFirstClaim = userData.TimeTillFirstsClaimableLecture();
-
-        // A zero wait means a lecture can already be claimed, so no reminder is scheduled.
-        if (timeTillFirstClaim == 0) {
-            return;
-        }
-
         ConfigModel configData = ModelManager.GetData<ConfigModel>();
         // The wait is the full pool refill time, e.g. PoolCap 10 × PoolFillInterval 300 s = 3000
         // s, or 3,000,000 ms; the initial 250 is always replaced.

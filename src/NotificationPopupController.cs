@@ -68,6 +68,8 @@ public class NotificationPopupController : MonoBehaviour
     }
     public void OnReminderNotificationToggled(bool enabled)
     {
+        ModelManager.GetData<UserModel>().SetReminderNotification(enabled);
+
         if (enabled)
         {
             notificationManager.SetOjisanLocalNotifications();
@@ -76,12 +78,12 @@ public class NotificationPopupController : MonoBehaviour
         {
             notificationManager.CancelOjisanLocalNotifications();
         }
-
-        ModelManager.GetData<UserModel>().SetReminderNotification(enabled);
     }
 
     public void OnFullNotification(bool enabled)
     {
+        ModelManager.GetData<UserModel>().SetFullNotification(enabled);
+
         if (enabled)
         {
             notificationManager.SetEnergyFullLocalNotification();
@@ -90,12 +92,12 @@ public class NotificationPopupController : MonoBehaviour
         {
             notificationManager.CancelEnergyFullLocalNotification();
         }
-
-        ModelManager.GetData<UserModel>().SetFullNotification(enabled);
     }
 
     public void OnClaimNotification(bool enabled)
     {
+        ModelManager.GetData<UserModel>().SetClaimNotification(enabled);
+
         if (enabled)
         {
             notificationManager.SetClaimLocalNotification();
@@ -104,8 +106,6 @@ public class NotificationPopupController : MonoBehaviour
         {
             notificationManager.CancelClaimLocalNotification();
         }
-
-        ModelManager.GetData<UserModel>().SetClaimNotification(enabled);
     }
 
     void updateView()

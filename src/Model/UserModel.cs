@@ -193,6 +193,7 @@ namespace Model
             _data.Local.ReplyNotification = oldLocalData.ReplyNotification;
             _data.Local.ReminderNotification = oldLocalData.ReminderNotification;
             _data.Local.FullNotification = oldLocalData.FullNotification;
+            _data.Local.ClaimNotification = oldLocalData.ClaimNotification;
             _data.Local.LetterName = oldLocalData.LetterName;
             // FirstLaunch stays false so the reset does not bring the tutorial back.
             _data.Local.FirstLaunch = false;
