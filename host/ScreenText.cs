@@ -29,7 +29,7 @@ namespace Host
                 sb.AppendLine($"[{panel.name}]");
                 Dump(s, panel, panel, sb);
             }
-            var music = s.Sounds.Where(p => p.Key.EndsWith("bgm") && p.Value.isPlaying).Select(p => p.Key).ToList();
+            var music = s.Sounds.Where(p => p.Key.EndsWith("bgm") && p.Value.isPlaying).Select(p => p.Key + (p.Value.volume > 0 ? "" : " (muted)")).ToList();
             if (music.Count > 0) sb.AppendLine("music: " + string.Join(", ", music));
             sb.AppendLine("banner: " + (GoogleMobileAds.Api.AdScreen.BannerShown ? "shown" : "hidden"));
             if (GoogleMobileAds.Api.AdScreen.Showing != null) sb.AppendLine("ad on screen: " + GoogleMobileAds.Api.AdScreen.Showing);
