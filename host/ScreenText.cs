@@ -20,6 +20,7 @@ namespace Host
                 if (s.Talk.activeInHierarchy) sb.AppendLine($"ojisan says: \"{s.Talk.GetComponent<Text>().text}\"");
                 sb.AppendLine($"bird: {Animation(s.Bird)} skin={s.Bird.skeleton.Skin?.Name}");
                 sb.AppendLine($"background: {s.Background.sprite?.name}");
+                if (s.StoryFade.PlayingClip != null) sb.AppendLine($"fade: {s.StoryFade.PlayingClip}");
                 if (s.Boost.isPlaying) sb.AppendLine("boost: on");
                 foreach (var c in s.Walk().Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<Collider>()))
                     sb.AppendLine($"pickable: {c.name} at ({c.transform.position.x:0.00}, {c.transform.position.y:0.00})");

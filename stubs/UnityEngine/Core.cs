@@ -318,6 +318,7 @@ namespace UnityEngine
             Input.BeginFrame();
 
             for (int n = posted.Count; n > 0 && posted.TryDequeue(out var a); n--) Guard(a);
+            var running = coroutines.ToArray(); // one started during this frame resumes on the next, as in Unity
             for (int pass = 0; pass < 4; pass++)
             {
                 var pending = behaviours.Where(b => !b.started && b.awoken && b.enabled && !b.destroyed && b.gameObject.activeInHierarchy).ToList();
@@ -327,7 +328,7 @@ namespace UnityEngine
             }
             foreach (var b in behaviours.ToArray())
                 if (b.started && b.enabled && !b.destroyed && b.gameObject.activeInHierarchy) Call(b, "Update");
-            foreach (var co in coroutines.ToArray())
+            foreach (var co in running)
             {
                 if (co.done) continue;
                 if (co.waitingOn is Coroutine w && !w.done) continue;
