@@ -317,8 +317,8 @@ namespace UnityEngine
             Time.frameCount++;
             Input.BeginFrame();
 
-            for (int n = posted.Count; n > 0 && posted.TryDequeue(out var a); n--) Guard(a);
             var running = coroutines.ToArray(); // one started during this frame resumes on the next, as in Unity
+            for (int n = posted.Count; n > 0 && posted.TryDequeue(out var a); n--) Guard(a);
             for (int pass = 0; pass < 4; pass++)
             {
                 var pending = behaviours.Where(b => !b.started && b.awoken && b.enabled && !b.destroyed && b.gameObject.activeInHierarchy).ToList();
