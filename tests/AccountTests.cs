@@ -13,35 +13,29 @@ namespace Tests
 {
     public class AccountTests
     {
-        /// <summary>A returning level-4 player at home on a calm server, the welcome and the story
+        /// <summary>A returning level-4 player at home on a quiet server, the welcome and the story
         /// of its level heard out; change edits the player on the server first.</summary>
         static Game Home(string server, Action<JObject> change = null)
         {
-            var first = new Game(server);
-            first.Run("wait 1.5");
-            Game.Age(server, first.Data, p => { p["xp"] = 30; change?.Invoke(p); });
-            var game = first.Restart();
-            game.Run("wait 1.5\ntap TitleScene.OnStartClicked\nwait 0.5");
-            StartTests.Until(game, Game.Text("story_1_talk_3"));
-            game.Run("wait 1");
+            var game = Game.Player(server, 30, seed: (state, id) => change?.Invoke((JObject)state["players"][id]), listen: false);
+            game.Until(Game.Text("story_1_talk_3"));
+            game.Run("touch\nwait 1");
             return game;
         }
 
-        static JObject Player(string server) => (JObject)JObject.Parse(File.ReadAllText(Path.Combine(server, "state.json")))["players"].First().First();
-
         static void AddLecture(JObject state, string id, string message, long repliedAt, int score)
         {
-            state["letters"][id] = JObject.FromObject(new { letterID = id, userID = "writer", nickname = "Hana", message, paper = 201, createdAt = repliedAt, seq = score });
-            state["lectures"][id + ":rival"] = JObject.FromObject(new
-            {
-                letterID = id, lecturerUserID = "rival", ojisanName = "Rival", comments = new[] { "Work harder" }, bg = 101, avatar = 1, lang = "ja", repliedAt, score, seq = score,
-            });
+            Game.Letter(state, id, "writer", message, "Hana");
+            var lecture = Game.Lecture(state, id, "rival", "Work harder");
+            lecture["ojisanName"] = "Rival";
+            lecture["repliedAt"] = repliedAt;
+            lecture["score"] = score;
         }
 
         [Fact]
         public void RankingShowsDailyWeeklyAndPlayersWatchesALectureAndKeepsThemTwoMinutes()
         {
-            var server = StartTests.Calm();
+            var server = Game.Quiet();
             var game = Home(server);
             long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             Game.EditState(server, s =>
@@ -71,7 +65,7 @@ namespace Tests
         [Fact]
         public void ProfileShowsNameLevelXpAndCounts()
         {
-            var game = Home(StartTests.Calm(), p =>
+            var game = Home(Game.Quiet(), p =>
             {
                 p["langUsers"] = JObject.FromObject(new { ja = new { nickname = "Taro", nameCC = 1 } });
                 p["letterCount"] = 2;
@@ -89,23 +83,21 @@ namespace Tests
         [Fact]
         public void NameChangeNeedsANameSetsItOnTheServerAndTheProfileShowsIt()
         {
-            var server = StartTests.Calm();
-            var game = Home(server);
+            var game = Home(Game.Quiet());
             var screen = game.Run("tap TutorialController.CheckTutorial profile\nwait 0.5\ntap ProfileController.ChangeNameClicked\n" +
                 "type NameChangeController._nameInputfield\nscreen");
             Assert.Contains("button NameChangeController.OnChangeNameClicked (disabled)", screen);
             screen = game.Run("type NameChangeController._nameInputfield Jiro\ntap NameChangeController.OnChangeNameClicked\nwait 0.5\nscreen");
             Assert.DoesNotContain("[NameChangeController]", screen);
             Assert.Contains($"text nameText \"{string.Format(Game.Text("nickname_template"), "Jiro")}\"", screen);
-            Assert.Equal("Jiro", (string)Player(server)["langUsers"]["ja"]["nickname"]);
+            Assert.Equal("Jiro", (string)game.Account()["langUsers"]["ja"]["nickname"]);
         }
 
         [Fact]
         public void SettingsShowTheIdMuteMusicSwitchLanguageAndOpenHelpSupportAndLinks()
         {
-            var server = StartTests.Calm();
-            var game = Home(server);
-            var id = (string)Player(server)["userID"];
+            var game = Home(Game.Quiet());
+            var id = (string)game.Account()["userID"];
             var screen = game.Run("tap TutorialController.CheckTutorial settings\nwait 0.5\nscreen");
             Assert.Contains($"input _userIDTextField \"{id}\"", screen);
             Assert.Contains("music: bgm (muted)", game.Run("toggle SettingPopupController.bgmToggle off\nwait 0.1\nscreen"));
@@ -129,9 +121,8 @@ namespace Tests
         [Fact]
         public void NotificationTogglesScheduleOrCancelAndReplyOffSendsAnEmptyDeviceToken()
         {
-            var server = StartTests.Calm();
-            var game = Home(server);
-            Assert.NotEqual("", (string)Player(server)["deviceToken"]);
+            var game = Home(Game.Quiet());
+            Assert.NotEqual("", (string)game.Account()["deviceToken"]);
             var screen = game.Run("tap TutorialController.CheckTutorial settings\nwait 0.3\ntap SettingPopupController.OnNotificationClicked\nwait 0.3\nscreen");
             Assert.Contains("\nnotification 100 in", screen);
             Assert.Matches("\nnotification 100[13] in", screen);
@@ -142,15 +133,15 @@ namespace Tests
             Assert.Matches("\nnotification 100[13] in", screen);
 
             game.Run("toggle NotificationPopupController.replyNotificationToggle off\nwait 6");
-            Assert.Equal("", (string)Player(server)["deviceToken"]);
+            Assert.Equal("", (string)game.Account()["deviceToken"]);
         }
 
         [Fact]
         public void DataTransferMovesTheAccountToAnotherDeviceByItsCode()
         {
-            var server = StartTests.Calm();
+            var server = Game.Quiet();
             var from = Game.Player(server, 0, 77);
-            var fromID = (string)Player(server)["userID"];
+            var fromID = (string)from.Account()["userID"];
             from.Run("tap TutorialController.CheckTutorial settings");
             from.Listen();
             var screen = from.Run("tap MainController.ShowDataTransferPopup\ntap DataTransferPopupController.OpenSavePage\n" +
@@ -182,7 +173,7 @@ namespace Tests
         [Fact]
         public void NewTuningVersionIsDownloadedWrittenAndLoaded()
         {
-            var server = StartTests.Calm(new { tuningVersion = 2 });
+            var server = Game.Quiet(changes: new { tuningVersion = 2 });
             var tuning = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Tuning.json")));
             tuning["texts"]["ui_gamestart_warning"]["ja"] = "The new tuning's warning";
             tuning["texts"]["ui_title_start"]["ja"] = "The new tuning's start";

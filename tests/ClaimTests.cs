@@ -13,9 +13,9 @@ namespace Tests
         /// pending lecture is then on the device.</summary>
         static Game Lectured(string server, object config)
         {
-            Seed.Quiet(server, config);
-            var me = Seed.Player(server, (state, id) => Seed.Letter(state, "L1", "U1"), "https://stand-in.app.link/?type=letter&id=L1");
-            Seed.Until(me, "[LetterReadController]");
+            Game.Quiet(changes: config, server: server);
+            var me = Game.Player(server, 0, seed: (state, id) => Game.Letter(state, "L1", "U1"), link: "https://stand-in.app.link/?type=letter&id=L1");
+            me.Until("[LetterReadController]", touch: false);
             me.Run("tap LetterReadController.Next\nwait 2\ntouch\nwait 0.5\ntype SekkyouPostController._uiInput Stand tall.\n" +
                 "tap SekkyouPostController.SekkyouButtonClicked\nwait 2\ntouch\nwait 0.5\ntap StandardPopupController.Ok\n" +
                 "wait 1\ntap SekkyouReactionController.Close\nwait 0.5");
@@ -42,7 +42,8 @@ namespace Tests
             Assert.Contains($"text _timerText \"{string.Format(Game.Text("ui_claim_timer"), "0h 0m ")}", screen);
             Assert.DoesNotContain("PendingLectureCell.OnClaimClicked", screen);
 
-            screen = Seed.Until(me, "text Count \"1\"");
+            me.Until("text Count \"1\"", touch: false);
+            screen = me.Screen();
             Assert.Contains("button PendingLectureCell.OnClaimClicked", screen);
             Assert.DoesNotContain("_timerText", screen);
         }
@@ -70,12 +71,13 @@ namespace Tests
 
             screen = me.Run("tap ClaimResultController.Close\nwait 2\nscreen");
             Assert.Contains("ojisan: receiving_love", screen);
-            screen = Seed.Until(me, "[LevelUpPopupController]");
+            me.Until("[LevelUpPopupController]", touch: false);
+            screen = me.Screen();
             Assert.Contains("text _levelText \"2\"", screen);
             Assert.Contains("text _level \"2\"", screen);
             Assert.Contains($"text _titleText \"{Game.Text("name_2")}\"", screen);
             Assert.Contains("text _rewardCountText \"10\"", screen);
-            var player = JObject.Parse(File.ReadAllText(Path.Combine(server, "state.json")))["players"].Values().Single();
+            var player = Game.State(server)["players"].Values().Single();
             Assert.Equal(6, (int)player["xp"]);
         }
 
@@ -164,11 +166,10 @@ namespace Tests
         [Fact]
         public void RewardsAreClaimedOnceAndAClaimAsksForThemFirst()
         {
-            var game = Seed.Model(state =>
+            var game = Models.Seeded(state =>
             {
-                Seed.Letter(state, "L1", "U1");
-                Seed.Lecture(state, "L1", "me");
-                state["lectures"]["L1:me"]["feedback"] = JObject.FromObject(new { reply = 2, ok = 1 });
+                Game.Letter(state, "L1", "U1");
+                Game.Lecture(state, "L1", "me")["feedback"] = JObject.FromObject(new { reply = 2, ok = 1 });
             });
             game.SetRewards(new Rewards());
             Assert.False(game.HasRewards());
@@ -180,7 +181,7 @@ namespace Tests
 
             bool claimed = false;
             game.ClaimLectureResult("L1", res => claimed = game.ShouldClaimRewardsFirst() && game.HasRewards(), code => { });
-            Seed.Frames();
+            Models.Frames(4);
             Assert.True(claimed);
             Assert.Equal(3, game.ClaimRewards().XP);
             Assert.False(game.ShouldClaimRewardsFirst());

@@ -1,9 +1,10 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Loader;
-using System.Text.RegularExpressions;
+using System.Text;
 using Newtonsoft.Json.Linq;
 
 namespace Tests
@@ -45,34 +46,49 @@ namespace Tests
             return output.ToString().Substring(start);
         }
 
-        /// <summary>A returning player at home: made by a first launch, then aged past the
-        /// tutorial on the server (xp 20 is level 3, past every feature's first talk) and started
-        /// again; the welcome talk is heard out. Set configs before this.</summary>
-        public static Game Player(string server = null, int xp = 20, int hc = 30)
+        /// <summary>A returning player: a first launch, aged on the server with that xp (20 is level 3,
+        /// past every feature's first talk) and hc, `seed` then editing the state given its userID;
+        /// started again through the start button (see Return) or from `link`, which starts the game
+        /// by itself. Set configs before this.</summary>
+        public static Game Player(string server = null, int xp = 20, int hc = 30, Action<JObject, string> seed = null, string link = null, bool listen = true)
         {
             var first = new Game(server);
             first.Run("wait 1.5");
-            Age(first.Server, first.Data, p => { p["xp"] = xp; p["hc"] = hc; });
-            var game = first.Restart();
-            game.Run("wait 1.5\ntap TitleScene.OnStartClicked\nwait 1");
-            game.Listen();
-            return game;
+            string me = null;
+            Age(first.Server, first.Data, p => { p["xp"] = xp; p["hc"] = hc; me = (string)p["userID"]; });
+            if (seed != null) EditState(first.Server, state => seed(state, me));
+            return link == null ? first.Return(listen) : new Game(first.Server, first.Data, "--link", link);
         }
 
         /// <summary>Another start of the app on this device (a new process).</summary>
         public Game Restart() => new Game(Server, Data);
 
+        /// <summary>Another start of the app on this device through the title's start button; the
+        /// welcome talk heard out unless `listen` is false.</summary>
+        public Game Return(bool listen = true)
+        {
+            var game = Restart();
+            game.Run("wait 1.5\ntap TitleScene.OnStartClicked\nwait 1");
+            if (listen) game.Listen();
+            return game;
+        }
+
         /// <summary>Makes this device's player two hours old on the server and applies changes.</summary>
         public static void Age(string server, string data, Action<JObject> change = null)
         {
-            var id = File.ReadAllText(Path.Combine(data, "cognito_identity")).Trim();
             EditState(server, state =>
             {
-                var player = (JObject)state["players"][(string)state["identities"][id]];
+                var player = PlayerOf(state, data);
                 player["createdAt"] = (long)player["createdAt"] - 7200;
                 change?.Invoke(player);
             });
         }
+
+        /// <summary>This device's player in the server stand-in's state.</summary>
+        public JObject Account() => PlayerOf(State(Server), Data);
+
+        static JObject PlayerOf(JObject state, string data) =>
+            (JObject)state["players"][(string)state["identities"][File.ReadAllText(Path.Combine(data, "cognito_identity")).Trim()]];
 
         /// <summary>Hears the ojisan's talk out: each line typed, then a touch; returns the screens.</summary>
         public string Listen(int lines = 8)
@@ -88,7 +104,27 @@ namespace Tests
             return heard;
         }
 
-        /// <summary>The last `screen` of a run's output.</summary>
+        /// <summary>Looks at the screen every 0.3 s until `done` holds for one, for at most `seconds`;
+        /// after any other screen runs the command `act` answers, or else touches through the
+        /// ojisan's talk unless `touch` is false. Returns every screen seen.</summary>
+        public string Until(Func<string, bool> done, Func<string, string> act = null, double seconds = 30, bool touch = true)
+        {
+            var seen = new StringBuilder();
+            for (var clock = Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < seconds;)
+            {
+                var screen = Run("wait 0.3\nscreen");
+                seen.Append(screen);
+                if (done(screen)) break;
+                if (act?.Invoke(screen) is string command) Run(command);
+                else if (touch && screen.Contains("ojisan says:")) Run("touch");
+            }
+            return seen.ToString();
+        }
+
+        /// <summary>Until a screen shows the text.</summary>
+        public string Until(string text, double seconds = 30, bool touch = true) => Until(s => s.Contains(text), null, seconds, touch);
+
+        /// <summary>What is on screen now (a `screen`, which runs no frame).</summary>
         public string Screen() => Run("screen");
 
         /// <summary>A test's own call into a stand-in of this game, e.g. the store's TestStore.Pay.</summary>
@@ -112,13 +148,62 @@ namespace Tests
             File.WriteAllText(Path.Combine(server, "config.json"), config.ToString());
         }
 
-        /// <summary>Edits the server stand-in's saved state.</summary>
+        /// <summary>Configures a server folder (new unless given) whose ojisan only does `action`,
+        /// with no bootup ad, daily news, news, ads or erohon; `changes` replace whole top-level keys
+        /// of that config. Returns the folder.</summary>
+        public static string Quiet(string action = "idle", object changes = null, string server = null)
+        {
+            server ??= NewFolder();
+            var config = JObject.FromObject(new
+            {
+                bootupInterstitialRate = 0, dailyNews = new string[0],
+                newsInterval = int.MaxValue, adsInterval = int.MaxValue, rewardsInterval = int.MaxValue,
+            });
+            config["ojisanActions"] = new JObject(new[] { "idle", "smoke", "pokipoki", "conversation", "matchLetter", "cigarette" }
+                .Select(a => new JProperty(a, a == action ? 1 : 0)));
+            if (changes != null)
+                foreach (var key in JObject.FromObject(changes).Properties()) config[key.Name] = key.Value;
+            Configure(server, config);
+            return server;
+        }
+
+        /// <summary>The server stand-in's saved state.</summary>
+        public static JObject State(string server) => JObject.Parse(File.ReadAllText(Path.Combine(server, "state.json")));
+
+        /// <summary>Edits the server stand-in's saved state (an empty one if there is none yet).</summary>
         public static void EditState(string server, Action<JObject> edit)
         {
-            var path = Path.Combine(server, "state.json");
-            var state = JObject.Parse(File.ReadAllText(path));
+            var state = File.Exists(Path.Combine(server, "state.json")) ? State(server) : new JObject();
             edit(state);
-            File.WriteAllText(path, state.ToString());
+            File.WriteAllText(Path.Combine(server, "state.json"), state.ToString());
+        }
+
+        /// <summary>Puts a letter into a server state, numbered next as the server numbers them.</summary>
+        public static JObject Letter(JObject state, string letterID, string writer, string message = "Dear ojisan", string nickname = "Taro", int paper = 201)
+        {
+            var letter = JObject.FromObject(new { letterID, userID = writer, nickname, message, paper, bg = 101, avatar = 1, createdAt = 1, seq = NextSeq(state) });
+            ((JObject)(state["letters"] ??= new JObject()))[letterID] = letter;
+            return letter;
+        }
+
+        /// <summary>Puts a lecture on that letter into a server state, replied a minute ago by
+        /// ojisan "Gonzo", numbered next.</summary>
+        public static JObject Lecture(JObject state, string letterID, string lecturer, params string[] comments)
+        {
+            var lecture = JObject.FromObject(new
+            {
+                letterID, lecturerUserID = lecturer, ojisanName = "Gonzo", comments, bg = 102, avatar = 2, lang = "ja",
+                repliedAt = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60, seq = NextSeq(state),
+            });
+            ((JObject)(state["lectures"] ??= new JObject()))[letterID + ":" + lecturer] = lecture;
+            return lecture;
+        }
+
+        static long NextSeq(JObject state)
+        {
+            long seq = ((long?)state["nextSeq"] ?? 0) + 1;
+            state["nextSeq"] = seq;
+            return seq;
         }
 
         class Context : AssemblyLoadContext

@@ -1,100 +1,30 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 using MessagePack;
 using MessagePack.Resolvers;
 using Model;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>Helpers of the home and shop tests.</summary>
+    /// <summary>Helpers of the home tests.</summary>
     static class Home
     {
-        /// <summary>A server whose config keeps the ojisan to one idle action, without daily news,
-        /// news, ads, erohon or bootup ad unless `more` sets them.</summary>
-        public static string Server(string action = "idle", object more = null)
-        {
-            var server = Game.NewFolder();
-            Steer(server, action, more);
-            return server;
-        }
-
-        public static void Steer(string server, string action, object more = null)
-        {
-            var weights = new JObject();
-            foreach (var a in new[] { "idle", "smoke", "pokipoki", "conversation", "matchLetter", "cigarette" })
-                weights[a] = a == action ? 1 : 0;
-            var config = JObject.FromObject(new
-            {
-                ojisanActions = weights, bootupInterstitialRate = 0, dailyNews = new string[0],
-                newsInterval = int.MaxValue, adsInterval = 100000, rewardsInterval = 100000,
-            });
-            if (more != null) config.Merge(JObject.FromObject(more));
-            Game.Configure(server, config);
-        }
-
-        /// <summary>The app started again on this device, back at home after the welcome talk.</summary>
-        public static Game Return(Game game)
-        {
-            game = game.Restart();
-            game.Run("wait 1.5\ntap TitleScene.OnStartClicked\nwait 1");
-            game.Listen();
-            return game;
-        }
-
-        /// <summary>This device's player in the server stand-in's state.</summary>
-        public static JObject Account(Game game)
-        {
-            var state = JObject.Parse(File.ReadAllText(Path.Combine(game.Server, "state.json")));
-            var id = File.ReadAllText(Path.Combine(game.Data, "cognito_identity")).Trim();
-            return (JObject)state["players"][(string)state["identities"][id]];
-        }
-
         /// <summary>Where the pickable objects of that name are, in the order the screen lists them.</summary>
         public static string[] Pickables(string screen, string name) =>
             Regex.Matches(screen, $@"pickable: {name} at \((\S+), (\S+)\)").Select(m => m.Groups[1].Value + " " + m.Groups[2].Value).ToArray();
 
-        /// <summary>Screens every 0.3 s until `until` holds, touching through talk or doing what
-        /// `act` answers; returns the screens.</summary>
-        public static string Watch(Game game, Func<string, bool> until, Func<string, string> act = null, double seconds = 30)
-        {
-            var seen = new StringBuilder();
-            for (var clock = Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < seconds;)
-            {
-                var screen = game.Run("wait 0.3\nscreen");
-                seen.Append(screen);
-                if (until(screen)) break;
-                if (act?.Invoke(screen) is string command) game.Run(command);
-                else if (screen.Contains("ojisan says:")) game.Run("touch");
-            }
-            return seen.ToString();
-        }
-
         /// <summary>Picks the first cigarette on the ground, once there is one; returns the screen after.</summary>
         public static string PickACigarette(Game game)
         {
-            Watch(game, s => Pickables(s, "Cigarette").Any(), seconds: 10);
+            game.Until(s => Pickables(s, "Cigarette").Any(), seconds: 10);
             var cigarette = Pickables(game.Run("wait 0.6\nscreen"), "Cigarette").First();
             return game.Run($"touch {cigarette}\nwait 0.5\nscreen");
-        }
-
-        /// <summary>Frames of the engine stand-in in this process, as the host runs them.</summary>
-        public static void Frames(int count = 1)
-        {
-            for (int i = 0; i < count; i++)
-            {
-                Thread.Sleep(5);
-                Engine.Frame();
-            }
         }
 
         /// <summary>The device loses its network (the engine stand-in's reachability).</summary>
@@ -124,7 +54,7 @@ namespace Tests
             public void IdleActionsFollowTheServersWeights()
             {
                 var screens = new[] { "smoke", "pokipoki", "conversation" }.AsParallel().AsOrdered()
-                    .Select(action => Game.Player(Home.Server(action), xp: 0).Run("wait 1\nscreen\nwait 0.7\nscreen\nwait 0.7\nscreen")).ToArray();
+                    .Select(action => Game.Player(Game.Quiet(action), xp: 0).Run("wait 1\nscreen\nwait 0.7\nscreen\nwait 0.7\nscreen")).ToArray();
                 Assert.Contains("ojisan: smoke ", screens[0]);
                 Assert.Contains("ojisan: pokipoki ", screens[1]);
                 var lines = new[] { "100101", "100102", "100201", "100202", "100301", "100302", "100303" };
@@ -134,21 +64,21 @@ namespace Tests
             [Fact]
             public void ThrownCigarettesArePickedUpAsHCAndSynced()
             {
-                var game = Game.Player(Home.Server("cigarette"), xp: 0, hc: 30);
+                var game = Game.Player(Game.Quiet("cigarette"), xp: 0, hc: 30);
                 Assert.Contains("text _goodCigaretteCount \"31\"", Home.PickACigarette(game));
                 game.Run("wait 6");
-                Assert.Equal(31, (int)Home.Account(game)["hc"]);
+                Assert.Equal(31, (int)game.Account()["hc"]);
             }
 
             [Fact]
             public void CigarettesPileUpWhileAwayUpToThePoolCap()
             {
-                var server = Home.Server();
+                var server = Game.Quiet();
                 var game = Game.Player(server, xp: 0, hc: 30);
                 game.Run("wait 3.5");
                 Home.AwayFor(game, 3300);
-                game = game.Restart();
-                var screen = game.Run("wait 1.5\ntap TitleScene.OnStartClicked\nwait 1\nscreen");
+                game = game.Return(listen: false);
+                var screen = game.Screen();
                 Assert.Equal(5, Home.Pickables(screen, "Cigarette").Length);
 
                 while (Home.Pickables(screen, "Cigarette").FirstOrDefault() is string cigarette)
@@ -156,8 +86,8 @@ namespace Tests
                 Assert.Contains("text _goodCigaretteCount \"35\"", screen);
                 game.Run("wait 3.5");
                 Home.AwayFor(game, 86400);
-                Home.Steer(server, "cigarette");
-                game = Home.Return(game);
+                Game.Quiet("cigarette", server: server);
+                game = game.Return();
                 Assert.Equal(25, Home.Pickables(game.Run("wait 3\nscreen"), "Cigarette").Length);
             }
         }
@@ -167,7 +97,7 @@ namespace Tests
             [Fact]
             public void NewsComesOnThePhoneAndItsYesOpensTheStorePage()
             {
-                var game = Game.Player(Home.Server("matchLetter", new { newsDelay = 0, newsInterval = 3600 }), xp: 0);
+                var game = Game.Player(Game.Quiet("matchLetter", new { newsDelay = 0, newsInterval = 3600 }), xp: 0);
                 var heard = game.Listen();
                 Assert.Contains("ojisan: phone_idle", heard);
                 Assert.Contains($"ojisan says: \"{Game.Text("300101")}\"", heard);
@@ -181,8 +111,8 @@ namespace Tests
             [Fact]
             public void AdsNewsShowsAnInterstitialThenThanksWithAMiniBoost()
             {
-                var game = Game.Player(Home.Server("matchLetter", new { adsInterval = 1, adsDelay = 0 }), xp: 0);
-                var seen = Home.Watch(game, screen => screen.Contains("boost: on"));
+                var game = Game.Player(Game.Quiet("matchLetter", new { adsInterval = 1, adsDelay = 0 }), xp: 0);
+                var seen = game.Until("boost: on");
                 Assert.Contains("ojisan: show_phone", seen);
                 Assert.Contains($"ojisan says: \"{Game.Text("210101")}\"", seen);
                 Assert.Contains("ad on screen: interstitial", seen);
@@ -193,13 +123,13 @@ namespace Tests
             [Fact]
             public void DailyNewsIsToldOnceAsTalk()
             {
-                var server = Home.Server("idle", new { dailyNews = new[] { new[] { "Daily news one.", "Daily news two." } } });
+                var server = Game.Quiet(changes: new { dailyNews = new[] { new[] { "Daily news one.", "Daily news two." } } });
                 var game = Game.Player(server, xp: 0);
                 var heard = game.Listen();
                 Assert.Contains("ojisan says: \"Daily news one.\"", heard);
                 Assert.Contains("ojisan says: \"Daily news two.\"", heard);
                 game.Run("wait 3.5");
-                game = Home.Return(game);
+                game = game.Return();
                 Assert.DoesNotContain("Daily news", game.Listen() + game.Run("wait 3\nscreen"));
             }
         }
@@ -209,8 +139,8 @@ namespace Tests
             [Fact]
             public void TheErohonOffersAVideoThatGivesABoostWhenWatched()
             {
-                var game = Game.Player(Home.Server("idle", new { rewardsInterval = 1, rewardsDelay = 0, boostDuration = 2 }), xp: 0);
-                Home.Watch(game, screen => screen.Contains("pickable: Erohon at (3.00, 0.00)"));
+                var game = Game.Player(Game.Quiet(changes: new { rewardsInterval = 1, rewardsDelay = 0, boostDuration = 2 }), xp: 0);
+                game.Until("pickable: Erohon at (3.00, 0.00)");
                 var screen = game.Run("touch 3 0\nwait 0.5\nscreen");
                 Assert.Contains(Game.Text("ui_rewards_video_body"), screen);
                 screen = game.Run("tap StandardPopupController.Ok\nwait 0.5\nscreen\ntouch\nwait 0.5\nscreen");
@@ -218,9 +148,9 @@ namespace Tests
                 Assert.Contains(Game.Text("ui_reward_video_failed"), screen);
 
                 game.Run("tap StandardPopupController.Ok");
-                Home.Watch(game, s => s.Contains("pickable: Erohon at (3.00, 0.00)"));
+                game.Until("pickable: Erohon at (3.00, 0.00)");
                 game.Run("touch 3 0\nwait 0.5\ntap StandardPopupController.Ok");
-                var seen = Home.Watch(game, s => s.Contains("boost: on"));
+                var seen = game.Until("boost: on");
                 Assert.Contains("ojisan: show_erohon", seen);
                 Assert.Contains($"ojisan says: \"{Game.Text("200101")}\"", seen);
                 screen = game.Run("wait 1\nscreen");
@@ -235,9 +165,9 @@ namespace Tests
             [Fact]
             public void TheMainStoryPlaysEveryItemOnceAtItsLevel()
             {
-                var game = Game.Player(Home.Server(), xp: 5);
+                var game = Game.Player(Game.Quiet(), xp: 5);
                 var told = false;
-                var seen = Home.Watch(game, s => (told |= s.Contains("[SecretPopupController]")) && s.Contains("music: bgm\n"), s =>
+                var seen = game.Until(s => (told |= s.Contains("[SecretPopupController]")) && s.Contains("music: bgm\n"), s =>
                     s.Contains("[LetterReadController]") ? "tap LetterReadController.Next\nwait 1" :
                     s.Contains("[SecretPopupController]") ? "tap SecretPopupController.Close\nwait 1" : null, 40);
                 Assert.Contains("fade: BlackFadeIn", seen);
@@ -252,7 +182,7 @@ namespace Tests
                 Assert.Contains("fade: BlackFadeOut", seen);
 
                 game.Run("wait 3.5");
-                game = Home.Return(game);
+                game = game.Return();
                 Assert.DoesNotContain("story_bgm", game.Run("wait 2.5\nscreen"));
             }
         }
@@ -262,9 +192,8 @@ namespace Tests
             [Fact]
             public void ARestartKeepsUnsyncedEarningsTutorialFlagsAndSeenLetters()
             {
-                var server = Home.Server("cigarette");
-                var letter = new { letterID = "L1", userID = "writer", nickname = "W", message = "Hello", paper = 201, seq = 1 };
-                File.WriteAllText(Path.Combine(server, "state.json"), new JObject { ["nextSeq"] = 1, ["letters"] = new JObject { ["L1"] = JObject.FromObject(letter) } }.ToString());
+                var server = Game.Quiet("cigarette");
+                Game.EditState(server, state => Game.Letter(state, "L1", "writer", "Hello", "W"));
                 var game = Game.Player(server, xp: 0, hc: 30);
                 game.Run("tap TutorialController.CheckTutorial lecture");
                 Assert.Contains(Game.Text("400101"), game.Listen());
@@ -274,18 +203,18 @@ namespace Tests
                 Assert.Contains("text _goodCigaretteCount \"31\"", Home.PickACigarette(game));
                 game.Run("wait 3.5");
 
-                game = Home.Return(game);
+                game = game.Return();
                 var screen = game.Run("tap TutorialController.CheckTutorial lecture\nwait 0.5\nscreen");
                 Assert.Contains("text _goodCigaretteCount \"31\"", screen);
                 Assert.DoesNotContain("ojisan says:", screen);
                 Assert.Contains(Game.Text("ui_birdpopup_noletter"), screen);
-                Assert.Equal(31, (int)Home.Account(game)["hc"]);
+                Assert.Equal(31, (int)game.Account()["hc"]);
             }
 
             [Fact]
             public void ASaveWithAWrongHashLosesOnlyItsUnsyncedEarnings()
             {
-                var game = Game.Player(Home.Server("cigarette"), xp: 0, hc: 30);
+                var game = Game.Player(Game.Quiet("cigarette"), xp: 0, hc: 30);
                 game.Run("tap TutorialController.CheckTutorial profile");
                 game.Listen();
                 game.Run("tap ProfileController.Close");
@@ -294,11 +223,11 @@ namespace Tests
                 game.Run("wait 3.5");
                 Home.EditSave(game, save => save["userID"] = "0123456789abcdef0123456789abcdef");
 
-                game = Home.Return(game);
+                game = game.Return();
                 var screen = game.Run("tap TutorialController.CheckTutorial profile\nwait 0.5\nscreen");
                 Assert.Contains("text _goodCigaretteCount \"30\"", screen);
                 Assert.Contains("[ProfileController]", screen);
-                Assert.Equal(30, (int)Home.Account(game)["hc"]);
+                Assert.Equal(30, (int)game.Account()["hc"]);
             }
         }
 
@@ -398,7 +327,7 @@ namespace Tests
                 Models.Fresh();
                 var game = NewGame();
                 Assert.False(game.CanCheckVideoRewards());
-                Home.Frames(4);
+                Models.Frames(4);
                 Assert.True(game.IsRewardedVideoLoaded());
                 Assert.True(game.CanCheckVideoRewards());
                 game.PrepareRewards();
@@ -476,12 +405,12 @@ namespace Tests
                 void Tap()
                 {
                     Input.Press(Vector3.zero);
-                    Home.Frames();
+                    Models.Frames();
                 }
 
                 controller.Scenarios = new[] { "A first paragraph of talk.", "Then." };
                 controller.Play();
-                Home.Frames();
+                Models.Frames();
                 Assert.NotEqual("A first paragraph of talk.", text.text);
                 Tap();
                 Assert.Equal("A first paragraph of talk.", text.text);

@@ -16,14 +16,24 @@ namespace Tests
 {
     public class LectureTests
     {
-        /// <summary>A server (see LetterTests.Server) holding letter L1 of another player, so that
-        /// the first sync of a player started on it brings that letter's id.</summary>
+        /// <summary>A server whose ojisan only smokes, where a new player owns these products besides
+        /// the defaults (1, 101, 201), holding letter L1 of another player, so that the first sync of
+        /// a player started on it brings that letter's id.</summary>
         static string ServerWithALetter(params int[] purchases)
         {
-            var server = Server(purchases);
-            var letter = new JObject { ["letterID"] = "L1", ["userID"] = "another player", ["nickname"] = "hanako", ["message"] = "I can't sleep", ["paper"] = 202, ["seq"] = 1 };
-            File.WriteAllText(Path.Combine(server, "state.json"), new JObject { ["nextSeq"] = 1, ["letters"] = new JObject { ["L1"] = letter } }.ToString());
+            var server = Game.Quiet("smoke", new { startPurchases = new[] { 1, 101, 201 }.Concat(purchases) });
+            Game.EditState(server, state => Game.Letter(state, "L1", "another player", "I can't sleep", "hanako", 202));
             return server;
+        }
+
+        /// <summary>Waits, touching nothing, until the screen shows the text; asserts it does and
+        /// returns that screen.</summary>
+        static string Shows(Game game, string text)
+        {
+            game.Until(text, touch: false);
+            var screen = game.Screen();
+            Assert.Contains(text, screen);
+            return screen;
         }
 
         static string Says(string text) => $"ojisan says: \"{text}\"";
@@ -33,11 +43,11 @@ namespace Tests
         static string ToTheLectureScreen(Game game)
         {
             game.Run("tap TutorialController.CheckTutorial lecture\ntap StandardPopupController.Ok");
-            var screens = Until(game, "bird: letter_bird skin=yellow") + Until(game, "[LetterReadController]");
+            var screens = Shows(game, "bird: letter_bird skin=yellow") + Shows(game, "[LetterReadController]");
             game.Run("tap LetterReadController.Next");
-            screens += Until(game, Says(Game.Text("no_letter_sekkyo_message")));
+            screens += Shows(game, Says(Game.Text("no_letter_sekkyo_message")));
             game.Run("touch");
-            return screens + Until(game, "[SekkyouPostController]");
+            return screens + Shows(game, "[SekkyouPostController]");
         }
 
         /// <summary>Sends the lecture screen's comments: the ojisan speaks each, then the confirm popup.</summary>
@@ -46,10 +56,10 @@ namespace Tests
             game.Run("tap SekkyouPostController.SekkyouButtonClicked");
             foreach (var comment in comments)
             {
-                Until(game, Says(comment));
+                Shows(game, Says(comment));
                 game.Run("touch");
             }
-            return Until(game, Popup("ui_sekkyo_confirm"));
+            return Shows(game, Popup("ui_sekkyo_confirm"));
         }
 
         [Fact]
@@ -60,12 +70,12 @@ namespace Tests
             Assert.Contains(Popup("ui_birdpopup_message"), screen);
             Assert.Contains($"button StandardPopupController.Ok \"{Game.Text("ui_ok")} x3\" (disabled)", screen);
             Game.EditState(game.Server, state => state["players"].Values().Single()["hc"] = 30);
-            Until(game, $"button StandardPopupController.Ok \"{Game.Text("ui_ok")} x3\"\n");
+            Shows(game, $"button StandardPopupController.Ok \"{Game.Text("ui_ok")} x3\"\n");
             game.Run("tap StandardPopupController.Cancel\nwait 0.5");
 
             var screens = ToTheLectureScreen(game);
             Assert.Contains("text _mesasgeText \"I can't sleep\"", screens);
-            Assert.Equal(27, (int)State(game)["players"].Values().Single()["hc"]);
+            Assert.Equal(27, (int)Game.State(game.Server)["players"].Values().Single()["hc"]);
             screen = game.Run("tap SekkyouPostController.CancelButtonClicked\nwait 1\ntap TutorialController.CheckTutorial lecture\nwait 0.5\nscreen");
             Assert.Contains(Popup("ui_birdpopup_noletter"), screen);
         }
@@ -92,7 +102,7 @@ namespace Tests
             Assert.Matches("lecture playing: .*\"I can't sleep\"", screen);
             Assert.Contains("button TutorialController.CheckTutorial claim", screen);
             Assert.Matches("notification 200 in 3[56]\\d\\ds", screen);
-            var lecture = State(game)["lectures"].Values().Single();
+            var lecture = Game.State(game.Server)["lectures"].Values().Single();
             Assert.Equal(new[] { "Sleep early.", "Eat well." }, lecture["comments"].ToObject<string[]>());
         }
 
@@ -105,7 +115,7 @@ namespace Tests
             Assert.Contains(Popup("ui_report_message"), screen);
             screen = game.Run("tap StandardPopupController.Ok\nwait 1.5\nscreen");
             Assert.DoesNotContain("Controller]", screen);
-            var report = State(game)["reports"].Single();
+            var report = Game.State(game.Server)["reports"].Single();
             Assert.Equal(("letter", "L1"), ((string)report["type"], (string)report["id"]));
         }
 
@@ -118,7 +128,7 @@ namespace Tests
             Send(game, "Sleep early.");
             game.Run("tap StandardPopupController.Ok\nwait 1");
             var screen = game.Run("tap AnimePanel.TwitterShareClicked\nwait 0.5\nscreen");
-            var lecture = State(game)["lectures"].Values().Single();
+            var lecture = Game.State(game.Server)["lectures"].Values().Single();
             var gif = Path.Combine(game.Data, "SavedScreen.gif");
             Assert.Contains($"saved to gallery: {Path.Combine(game.Data, "gallery", "SekkyouOjisan", "SekkyouL1_")}", screen);
             Assert.Contains(Popup("ui_gif_save_success"), screen);

@@ -9,21 +9,6 @@ namespace Tests
 {
     public class LetterTests
     {
-        /// <summary>A server whose ojisan only smokes, with no daily news and no boot-up ad; a new
-        /// player starts owning these products besides the defaults (1, 101, 201).</summary>
-        internal static string Server(params int[] purchases)
-        {
-            var server = Game.NewFolder();
-            Game.Configure(server, new
-            {
-                ojisanActions = new { idle = 0, smoke = 1, pokipoki = 0, conversation = 0, matchLetter = 0, cigarette = 0 },
-                bootupInterstitialRate = 0,
-                dailyNews = 0,
-                startPurchases = new[] { 1, 101, 201 }.Concat(purchases),
-            });
-            return server;
-        }
-
         /// <summary>A returning player at level 4 (xp 30), whose main story is three lines (level 3's
         /// brings popups and a bird), heard out so that the ojisan is free.</summary>
         internal static Game Player(string server, int hc = 30)
@@ -34,24 +19,12 @@ namespace Tests
             return game;
         }
 
-        /// <summary>Runs frames until the screen shows the text (at most some seconds); returns that screen.</summary>
-        internal static string Until(Game game, string text, double seconds = 10)
-        {
-            var screen = "";
-            for (double t = 0; t < seconds && !screen.Contains(text); t += 0.5)
-                screen = game.Run("wait 0.5\nscreen");
-            Assert.Contains(text, screen);
-            return screen;
-        }
-
-        internal static JObject State(Game game) => JObject.Parse(File.ReadAllText(Path.Combine(game.Server, "state.json")));
-
         internal static string Popup(string key) => $"text _messageText \"{Game.Text(key)}\"";
 
         [Fact]
         public void SendALetterFilteredForItsCostAfterTheChecks()
         {
-            var game = Player(Server(), hc: 9);
+            var game = Player(Game.Quiet("smoke"), hc: 9);
             var screen = game.Run("tap TutorialController.CheckTutorial letter\nwait 0.5\ntap LetterEditController.SendLetter\nscreen");
             Assert.DoesNotContain("OnRightClicked", screen);
             Assert.Contains(Popup("ui_letter_validation_body"), screen);
@@ -67,35 +40,35 @@ namespace Tests
             Assert.Contains("[LetterSentPopupController]\n", screen);
             Assert.Contains("text _mesasgeText \"*****、******! ****\"", screen);
             Assert.Contains("text _goodCigaretteCount \"4\"", screen);
-            var letter = State(game)["letters"].Values().Single();
+            var letter = Game.State(game.Server)["letters"].Values().Single();
             Assert.Equal(("*****、******! ****", "taro"), ((string)letter["message"], (string)letter["nickname"]));
-            Assert.Equal(4, (int)State(game)["players"].Values().Single()["hc"]);
+            Assert.Equal(4, (int)Game.State(game.Server)["players"].Values().Single()["hc"]);
 
             screen = game.Run("tap LetterSentPopupController.Close\ntap TutorialController.CheckTutorial letter\nwait 0.5\n" +
                 "type LetterEditController._messageInputField again\ntap LetterEditController.SendLetter\nwait 0.5\nscreen");
             Assert.Contains("[ShopPopupController]", screen);
-            Assert.Single(State(game)["letters"].Values());
+            Assert.Single(Game.State(game.Server)["letters"].Values());
         }
 
         [Fact]
         public void LeftAndRightCycleTheOwnedPapersAndTheLetterGoesOnTheChosenOne()
         {
-            var game = Player(Server(202, 204));
+            var game = Player(Game.Quiet("smoke", new { startPurchases = new[] { 1, 101, 201, 202, 204 } }));
             game.Run("tap TutorialController.CheckTutorial letter\nwait 0.5");
             var papers = new[] { "OnRightClicked", "OnRightClicked", "OnRightClicked", "OnLeftClicked" }.Select(button =>
                 Regex.Match(game.Run($"tap LetterEditController.{button}\nscreen"), "image _letterImage letter/(\\w+)").Groups[1].Value).ToList();
             Assert.Equal(new[] { "letter02", "letter04", "letter01", "letter04" }, papers);
             game.Run("type LetterEditController._messageInputField hi\ntype LetterEditController._nicknameInputField taro\ntap LetterEditController.SendLetter\nwait 1.5");
-            Assert.Equal(204, (int)State(game)["letters"].Values().Single()["paper"]);
+            Assert.Equal(204, (int)Game.State(game.Server)["letters"].Values().Single()["paper"]);
         }
 
         [Fact]
         public void ShareTheSentLetterWithItsLinkAndA512PixelPicture()
         {
-            var game = Player(Server());
+            var game = Player(Game.Quiet("smoke"));
             var screen = game.Run("tap TutorialController.CheckTutorial letter\nwait 0.5\ntype LetterEditController._messageInputField hi\n" +
                 "type LetterEditController._nicknameInputField taro\ntap LetterEditController.SendLetter\nwait 1.5\ntap LetterSentPopupController.ShareLetter\nwait 0.5\nscreen");
-            var id = (string)State(game)["letters"].Values().Single()["letterID"];
+            var id = (string)Game.State(game.Server)["letters"].Values().Single()["letterID"];
             var share = Regex.Match(screen, "shared: \"(.*)\" \"(.*)\" image/png (.*)\n");
             var url = share.Groups[2].Value.Split(' ').Last();
             Assert.Equal((Game.Text("ui_letter_share_subject"), string.Format(Game.Text("ui_letter_share_body"), url)), (share.Groups[1].Value, share.Groups[2].Value));
@@ -110,14 +83,14 @@ namespace Tests
         [Fact]
         public void CancelAfterASentLetterReturnsHomeWithNoPopup()
         {
-            var game = Player(Server());
+            var game = Player(Game.Quiet("smoke"));
             game.Run("tap TutorialController.CheckTutorial letter\nwait 0.5\ntype LetterEditController._messageInputField hi\n" +
                 "type LetterEditController._nicknameInputField taro\ntap LetterEditController.SendLetter\nwait 1.5\ntap LetterSentPopupController.Close");
             var screen = game.Run("tap TutorialController.CheckTutorial letter\nwait 0.5\ntype LetterEditController._messageInputField more\n" +
                 "tap LetterEditController.Cancel\nwait 1\nscreen");
             Assert.DoesNotContain("Controller]", screen);
             Assert.Contains("button TutorialController.CheckTutorial letter \"" + Game.Text("ui_hud_letter") + "\"\n", screen);
-            Assert.Single(State(game)["letters"].Values());
+            Assert.Single(Game.State(game.Server)["letters"].Values());
         }
     }
 

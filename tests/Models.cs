@@ -1,4 +1,8 @@
+using System;
+using System.IO;
+using System.Threading;
 using Model;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -27,6 +31,36 @@ namespace Tests
             ModelManager.SetData(user);
             ModelManager.SetData(new MatchModel());
             return user;
+        }
+
+        /// <summary>Fresh models and a GameModel whose requests go to a new server folder holding
+        /// the seeded state and this device's player, "me".</summary>
+        public static GameModel Seeded(Action<JObject> seed)
+        {
+            Fresh();
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "cognito_identity"), "test:me");
+            GameServer.Server.Folder = Game.NewFolder();
+            var state = new JObject
+            {
+                ["identities"] = new JObject { ["test:me"] = "me" },
+                ["players"] = JObject.FromObject(new { me = new { userID = "me", createdAt = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 7200 } }),
+                ["letters"] = new JObject(),
+                ["lectures"] = new JObject(),
+            };
+            seed(state);
+            File.WriteAllText(Path.Combine(GameServer.Server.Folder, "state.json"), state.ToString());
+            return new GameModel(null, new Rect(0, 0, 1, 1));
+        }
+
+        /// <summary>Frames of the engine stand-in in this process, as the host runs them; the AWS
+        /// stand-in's answers arrive on the next one.</summary>
+        public static void Frames(int count = 1)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                Thread.Sleep(20);
+                Engine.Frame();
+            }
         }
     }
 }

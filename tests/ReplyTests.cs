@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using Model;
 using Newtonsoft.Json.Linq;
@@ -20,19 +18,17 @@ namespace Tests
             return seen + me.Run("tap LetterReadController.Next") + me.Listen() + me.Screen();
         }
 
-        static JObject OnlyLecture(string server) =>
-            (JObject)JObject.Parse(File.ReadAllText(Path.Combine(server, "state.json")))["lectures"].Values().Single();
+        static JObject OnlyLecture(string server) => (JObject)Game.State(server)["lectures"].Values().Single();
 
         [Fact]
         public void AReplyToMyLetterComesWithTheSyncAndMyRatingIsCountedAsTheReply()
         {
-            var server = Game.NewFolder();
-            Seed.Quiet(server);
-            var me = Seed.Player(server, (state, id) =>
+            var server = Game.Quiet();
+            var me = Game.Player(server, 0, seed: (state, id) =>
             {
-                Seed.Letter(state, "L1", id);
-                Seed.Lecture(state, "L1", "U2", "Sit up straight.", "Eat your greens.");
-            });
+                Game.Letter(state, "L1", id);
+                Game.Lecture(state, "L1", "U2", "Sit up straight.", "Eat your greens.");
+            }, listen: false);
             var seen = ReadTheReply(me);
             Assert.Contains($"ojisan says: \"{Game.Text("reply_letter_ojisan_message")}\"", seen);
             Assert.Contains("bird: letter_bird skin=red", seen);
@@ -54,15 +50,14 @@ namespace Tests
         [Fact]
         public void AnotherPlayersLectureIsMatchedBroughtByTheBlueBirdAndRatedAsAudience()
         {
-            var server = Game.NewFolder();
-            Seed.Quiet(server, new { ojisanActions = new { idle = 0, matchLetter = 1 }, matchLetterInterval = 0 });
-            var me = Seed.Player(server, (state, id) =>
+            var server = Game.Quiet("matchLetter", new { matchLetterInterval = 0 });
+            var me = Game.Player(server, 0, seed: (state, id) =>
             {
-                Seed.Letter(state, "L1", "U1");
-                Seed.Lecture(state, "L1", "U2", "Never give up.");
+                Game.Letter(state, "L1", "U1");
+                Game.Lecture(state, "L1", "U2", "Never give up.");
             });
-            me.Listen();
-            var screen = Seed.Until(me, "[LetterReadController]");
+            me.Until("[LetterReadController]", touch: false);
+            var screen = me.Screen();
             Assert.Contains("bird: letter_bird skin=blue", screen);
             Assert.Contains("text _mesasgeText \"Dear ojisan\"", screen);
             Assert.DoesNotContain(Game.Text("reply_letter_ojisan_message"), screen);
@@ -80,13 +75,12 @@ namespace Tests
         [Fact]
         public void FromFeedbackShareShowsTheLectureReportSendsItsIdAndSuperLikeNeedsEnoughHC()
         {
-            var server = Game.NewFolder();
-            Seed.Quiet(server, new { superLikeCost = 31 });
-            var me = Seed.Player(server, (state, id) =>
+            var server = Game.Quiet(changes: new { superLikeCost = 31 });
+            var me = Game.Player(server, 0, seed: (state, id) =>
             {
-                Seed.Letter(state, "L1", id);
-                Seed.Lecture(state, "L1", "U2", "Sit up straight.");
-            });
+                Game.Letter(state, "L1", id);
+                Game.Lecture(state, "L1", "U2", "Sit up straight.");
+            }, listen: false);
             var screen = ReadTheReply(me);
             Assert.Contains("button SekkyouFeedbackController.Feedback 3 (disabled)", screen);
 
@@ -100,7 +94,7 @@ namespace Tests
             screen = me.Run("tap ReportPopupController.OnLectureClicked\nwait 1\nscreen");
             Assert.DoesNotContain("[ReportPopupController]", screen);
             Assert.DoesNotContain("[SekkyouFeedbackController]", screen);
-            var report = JObject.Parse(File.ReadAllText(Path.Combine(server, "state.json")))["reports"].Single();
+            var report = Game.State(server)["reports"].Single();
             Assert.Equal("lecture", (string)report["type"]);
             Assert.Equal("L1:U2", (string)report["id"]);
         }
@@ -112,26 +106,26 @@ namespace Tests
     {
         static void Seeds(JObject state)
         {
-            Seed.Letter(state, "L1", "U1");
-            Seed.Lecture(state, "L1", "U3", "On another's letter.");
-            Seed.Letter(state, "L2", "me");
-            Seed.Lecture(state, "L2", "U2", "On mine.");
-            Seed.Lecture(state, "L2", "U4", "On mine too.");
+            Game.Letter(state, "L1", "U1");
+            Game.Lecture(state, "L1", "U3", "On another's letter.");
+            Game.Letter(state, "L2", "me");
+            Game.Lecture(state, "L2", "U2", "On mine.");
+            Game.Lecture(state, "L2", "U4", "On mine too.");
         }
 
         [Fact]
         public void SyncAsksTheServerForWhatIsDueAndKeepsTheAnswersByType()
         {
-            var game = Seed.Model(Seeds);
+            var game = Models.Seeded(Seeds);
             var match = ModelManager.GetData<MatchModel>();
             bool done = false;
             game.Sync(false, false, false, true, false, () => done = true);
-            Seed.Frames();
+            Models.Frames(4);
             Assert.False(done);
             Assert.False(game.HasDailyNews());
 
             game.Update();
-            Seed.Frames();
+            Models.Frames(4);
             Assert.Equal(1, match.Count(MatchingType.Letter));
             Assert.Equal(1, match.Count(MatchingType.Lecture));
             Assert.True(game.HasLetter(LetterType.Replied));
@@ -139,7 +133,7 @@ namespace Tests
             Assert.True(game.HasDailyNews());
 
             game.Sync(false, false, false, false, true, () => done = true);
-            Seed.Frames();
+            Models.Frames(4);
             Assert.True(done);
             Assert.Equal(0, match.Count(MatchingType.Lecture));
             Assert.True(match.IsLectureIDSeen("L1:U3"));
@@ -149,7 +143,7 @@ namespace Tests
         [Fact]
         public void AFailedSyncHasResetTheTimersOfWhatItAskedAndLostThePoppedLectureID()
         {
-            var game = Seed.Model(Seeds);
+            var game = Models.Seeded(Seeds);
             var match = ModelManager.GetData<MatchModel>();
             match.SetLectureIDs(new[] { "L1:U3" });
             bool done = false;
@@ -157,7 +151,7 @@ namespace Tests
             try
             {
                 game.Sync(true, false, true, false, true, () => done = true);
-                Seed.Frames();
+                Models.Frames(4);
             }
             finally
             {
@@ -167,7 +161,7 @@ namespace Tests
             Assert.Equal(0, match.Count(MatchingType.Lecture));
 
             game.Update();
-            Seed.Frames();
+            Models.Frames(4);
             Assert.Equal(1, match.Count(MatchingType.Letter));
             Assert.Equal(0, match.Count(MatchingType.Lecture));
             Assert.False(game.HasLetter(LetterType.Replied));
@@ -193,10 +187,10 @@ namespace Tests
         [Fact]
         public void AClaimedLetterIsReadAndAReplyArrivingMeanwhileIsDroppedWhenTheReplyIsRead()
         {
-            var game = Seed.Model(Seeds);
+            var game = Models.Seeded(Seeds);
             ModelManager.GetData<MatchModel>().SetLectureIDs(new[] { "L1:U3" });
             game.Sync(false, false, true, false, true);
-            Seed.Frames();
+            Models.Frames(4);
             Assert.True(game.HasLetter(LetterType.Replied));
             Assert.True(game.HasLetter(LetterType.Matched));
             Assert.False(game.HasLetter(LetterType.Matching));
@@ -211,101 +205,13 @@ namespace Tests
             Assert.Equal(LetterType.Replied, game.ReadingLetter.LetterType);
             Assert.False(game.HasLetter(LetterType.Replied));
             game.Sync(false, false, true, false, false);
-            Seed.Frames();
+            Models.Frames(4);
             Assert.True(game.HasLetter(LetterType.Replied));
             game.FinishLetterRead();
             Assert.False(game.HasLetter(LetterType.Replied));
 
             game.ClaimLetter(LetterType.Replied);
             Assert.Null(game.ReadingLetter);
-        }
-    }
-
-    /// <summary>Players of sections D and E, started on a server where letters and lectures were
-    /// put beforehand.</summary>
-    static class Seed
-    {
-        /// <summary>A still ojisan: no ads, news, erohon or daily news, idle when he has nothing
-        /// to bring; the changes are merged in.</summary>
-        public static void Quiet(string server, object changes = null)
-        {
-            var config = JObject.FromObject(new
-            {
-                bootupInterstitialRate = 0,
-                dailyNews = new object[0],
-                ojisanActions = new { idle = 1, smoke = 0, pokipoki = 0, conversation = 0, matchLetter = 0, cigarette = 0 },
-                newsInterval = int.MaxValue,
-                adsInterval = int.MaxValue,
-                rewardsInterval = int.MaxValue,
-            });
-            if (changes != null) config.Merge(JObject.FromObject(changes));
-            Game.Configure(server, config);
-        }
-
-        /// <summary>A returning level-1 player (no main story yet) whose server state is seeded
-        /// with its userID before the start that is played; with a link the game starts by itself.</summary>
-        public static Game Player(string server, Action<JObject, string> seed, string link = null)
-        {
-            var first = new Game(server);
-            first.Run("wait 1.5");
-            string me = null;
-            Game.Age(server, first.Data, p => { p["xp"] = 0; me = (string)p["userID"]; });
-            Game.EditState(server, state => seed(state, me));
-            if (link != null) return new Game(server, first.Data, "--link", link);
-            var game = first.Restart();
-            game.Run("wait 1.5\ntap TitleScene.OnStartClicked\nwait 1");
-            return game;
-        }
-
-        public static void Letter(JObject state, string letterID, string writer) =>
-            state["letters"][letterID] = JObject.FromObject(new
-            {
-                letterID, userID = writer, nickname = "Taro", message = "Dear ojisan", paper = 201, bg = 101, avatar = 1, createdAt = 1, seq = state["letters"].Count() + 1,
-            });
-
-        public static void Lecture(JObject state, string letterID, string lecturer, params string[] comments) =>
-            state["lectures"][letterID + ":" + lecturer] = JObject.FromObject(new
-            {
-                letterID, lecturerUserID = lecturer, ojisanName = "Gonzo", comments, bg = 102, avatar = 2, lang = "ja",
-                repliedAt = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60, seq = state["lectures"].Count() + 1,
-            });
-
-        /// <summary>In this process: fresh models and a GameModel whose requests go to a server
-        /// folder holding the seeded state and this device's player, "me".</summary>
-        public static GameModel Model(Action<JObject> seed)
-        {
-            Models.Fresh();
-            File.WriteAllText(Path.Combine(Application.persistentDataPath, "cognito_identity"), "test:me");
-            GameServer.Server.Folder = Game.NewFolder();
-            var state = new JObject
-            {
-                ["identities"] = new JObject { ["test:me"] = "me" },
-                ["players"] = JObject.FromObject(new { me = new { userID = "me", createdAt = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 7200 } }),
-                ["letters"] = new JObject(),
-                ["lectures"] = new JObject(),
-            };
-            seed(state);
-            File.WriteAllText(Path.Combine(GameServer.Server.Folder, "state.json"), state.ToString());
-            return new GameModel(null, new Rect(0, 0, 1, 1));
-        }
-
-        /// <summary>A few frames: the answers of the AWS stand-in arrive on the next one.</summary>
-        public static void Frames()
-        {
-            for (int i = 0; i < 4; i++)
-            {
-                System.Threading.Thread.Sleep(20);
-                Engine.Frame();
-            }
-        }
-
-        /// <summary>Runs frames until the screen shows the text (or the time is up); returns that screen.</summary>
-        public static string Until(Game game, string text, int seconds = 20)
-        {
-            string screen = "";
-            for (int i = 0; i < seconds * 2 && !screen.Contains(text); i++)
-                screen = game.Run("wait 0.5\nscreen");
-            return screen;
         }
     }
 }

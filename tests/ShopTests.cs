@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Model;
 using Newtonsoft.Json.Linq;
@@ -19,7 +18,7 @@ namespace Tests
         [Fact]
         public void TheGameShopSellsAndEquipsItemsForHC()
         {
-            var game = Game.Player(Home.Server(), xp: 0, hc: 30);
+            var game = Game.Player(Game.Quiet(), xp: 0, hc: 30);
             game.Run("tap TutorialController.CheckTutorial gameshop");
             game.Listen();
             var screen = game.Run("screen");
@@ -37,8 +36,8 @@ namespace Tests
             screen = game.Run("tap GameShopPopupController.SelectTab 1\ntap GameShopCell#2.OnPurchaseClicked\nwait 1\ntap GameShopCell#2.OnSelectClicked\nwait 0.5\nscreen");
             Assert.Contains($"text _titleText \"{Game.Text("shop_title_bg")}\"", screen);
             Assert.Contains("background: background/bg02\n", screen);
-            Assert.Equal(5, (int)Home.Account(game)["hc"]);
-            Assert.Equal(new[] { 1, 101, 201, 2, 102 }, Home.Account(game)["purchases"].ToObject<int[]>());
+            Assert.Equal(5, (int)game.Account()["hc"]);
+            Assert.Equal(new[] { 1, 101, 201, 2, 102 }, game.Account()["purchases"].ToObject<int[]>());
 
             screen = game.Run("tap GameShopPopupController.SelectTab 2\nscreen\ntap GameShopCell#2.OnPurchaseClicked\nwait 0.5\nscreen");
             Assert.Contains(Cell(Purchased, "letter", 201), screen);
@@ -49,7 +48,7 @@ namespace Tests
         [Fact]
         public void TheIAPShopAnswersUnpaidAndRestoresAPaidPurchase()
         {
-            var game = Game.Player(Home.Server(), xp: 0, hc: 30);
+            var game = Game.Player(Game.Quiet(), xp: 0, hc: 30);
             game.Run("tap TutorialController.CheckTutorial shop");
             game.Listen();
             var screen = game.Run("screen");
@@ -66,13 +65,13 @@ namespace Tests
             Assert.DoesNotContain("ShopCellController", screen);
             screen = game.Run("tap ShopPopupController.OnRestoreClicked\nwait 1\nscreen");
             Assert.Contains("text _goodCigaretteCount \"40\"", screen);
-            Assert.Equal(40, (int)Home.Account(game)["hc"]);
+            Assert.Equal(40, (int)game.Account()["hc"]);
         }
 
         [Fact]
         public void RemovingAdsAnswersUnpaidAndRestoreFollowsTheStore()
         {
-            var game = Game.Player(Home.Server(), xp: 0);
+            var game = Game.Player(Game.Quiet(), xp: 0);
             game.Run("tap TutorialController.CheckTutorial settings");
             game.Listen();
             var screen = game.Run("tap SettingPopupController.OnAdsRemovalClicked\nwait 0.5\nscreen");
@@ -114,10 +113,10 @@ namespace Tests
                 var shop = new ShopModel();
                 var listener = new Listener();
                 UnityPurchasing.Initialize(listener, ConfigurationBuilder.Instance(StandardPurchasingModule.Instance()).AddProduct(Gems, ProductType.Consumable));
-                Home.Frames();
+                Models.Frames();
                 var errors = new List<ShopModel.ShopError>();
                 shop.BuyProductID(Gems, null, (error, message) => errors.Add(error));
-                Home.Frames();
+                Models.Frames();
                 var product = listener.Store.products.WithID(Gems);
                 foreach (var reason in new[] { PurchaseFailureReason.ExistingPurchasePending, PurchaseFailureReason.DuplicateTransaction,
                     PurchaseFailureReason.UserCancelled, PurchaseFailureReason.SignatureInvalid, PurchaseFailureReason.PurchasingUnavailable })
@@ -138,18 +137,18 @@ namespace Tests
                 TestStore.Pay(AdsRemoval);
                 TestStore.Pay(Gems);
                 var shop = new ShopModel();
-                Home.Frames();
+                Models.Frames();
                 Assert.True(shop.IsPurchased(AdsRemoval));
                 Assert.True(shop.HasPendingPurchases());
-                Home.Frames(2);
+                Models.Frames(2);
                 Assert.False(shop.HasPendingPurchases());
-                var state = JObject.Parse(File.ReadAllText(Path.Combine(GameServer.Server.Folder, "state.json")));
+                var state = Game.State(GameServer.Server.Folder);
                 Assert.Equal(30 + 55, (int)((JObject)state["players"]).Properties().Single().Value["hc"]);
 
                 var errors = new List<ShopModel.ShopError>();
                 shop.FinalizePendingPurchases(null, (error, message) => errors.Add(error));
                 shop.BuyProductID(AdsRemoval, null, (error, message) => errors.Add(error));
-                Home.Frames();
+                Models.Frames();
                 Assert.Equal(new[] { ShopModel.ShopError.NoPending, ShopModel.ShopError.PaymentDeclined }, errors);
             }
 

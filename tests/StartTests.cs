@@ -1,8 +1,6 @@
-using System;
 using System.IO;
 using System.Linq;
 using Model;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -11,37 +9,6 @@ namespace Tests
 {
     public class StartTests
     {
-        /// <summary>A server folder whose ojisan only idles: no bootup ad, daily news or video
-        /// rewards unless the changes ask for them.</summary>
-        internal static string Calm(object changes = null)
-        {
-            var server = Game.NewFolder();
-            var config = JObject.FromObject(new
-            {
-                ojisanActions = new { idle = 1, smoke = 0, pokipoki = 0, conversation = 0, matchLetter = 0, cigarette = 0 },
-                bootupInterstitialRate = 0,
-                dailyNews = 0,
-                rewardsInterval = 1000000,
-            });
-            if (changes != null) config.Merge(JObject.FromObject(changes));
-            Game.Configure(server, config);
-            return server;
-        }
-
-        /// <summary>Looks at the screen every 0.7 s, touching on through the ojisan's talk, until
-        /// the screen shows the text; returns every screen seen.</summary>
-        internal static string Until(Game game, string text, int looks = 30)
-        {
-            var seen = "";
-            for (int i = 0; i < looks && !seen.Contains(text); i++)
-            {
-                var screen = game.Run("wait 0.7\nscreen");
-                seen += screen;
-                if (screen.Contains("ojisan says:")) game.Run("touch");
-            }
-            return seen;
-        }
-
         [Fact]
         public void LaunchLogsInAndTurnsOnTheStartButton()
         {
@@ -64,7 +31,7 @@ namespace Tests
         [Fact]
         public void StartAsksToConfirmTheWarningThenShowsHcNotificationsAndTheBanner()
         {
-            var game = new Game(Calm());
+            var game = new Game(Game.Quiet());
             var screen = game.Run("wait 2\ntap TitleScene.OnStartClicked\nscreen");
             Assert.Contains(Game.Text("ui_gamestart_warning"), screen);
             Assert.DoesNotContain("[Hud]", screen);
@@ -79,7 +46,7 @@ namespace Tests
         [Fact]
         public void FirstLaunchTutorialNamesTheOjisanAndAFeatureTalksOnlyTheFirstTime()
         {
-            var game = new Game(Calm());
+            var game = new Game(Game.Quiet());
             game.Run("wait 2\ntap TitleScene.OnStartClicked\ntap StandardPopupController.Ok\nwait 1");
             var heard = game.Listen(3);
             foreach (var key in new[] { "tutorial_message_1_1", "tutorial_message_1_2", "tutorial_message_1_3" })
@@ -102,12 +69,8 @@ namespace Tests
         [Fact]
         public void ReturningPlayerIsWelcomedThenTheBootupAdItsTalkAndAMiniBoost()
         {
-            var first = new Game(Calm(new { bootupInterstitialRate = 100 }));
-            first.Run("wait 1.5");
-            Game.Age(first.Server, first.Data);
-            var game = first.Restart();
-            game.Run("wait 1.5\ntap TitleScene.OnStartClicked\nwait 0.5");
-            var seen = Until(game, "boost: on");
+            var game = Game.Player(Game.Quiet(changes: new { bootupInterstitialRate = 100 }), xp: 0, listen: false);
+            var seen = game.Until("boost: on");
             int welcome = new[] { "500101", "500201" }.Select(k => seen.IndexOf(Game.Text(k))).Where(i => i >= 0).DefaultIfEmpty(-1).Min();
             int ad = seen.IndexOf("ad on screen: interstitial");
             int talk = seen.IndexOf(Game.Text("600101"));
@@ -118,16 +81,9 @@ namespace Tests
         [Fact]
         public void SharedLetterLinkBringsThatLetterByBirdWithoutTapping()
         {
-            var server = Calm();
-            var first = new Game(server);
-            first.Run("wait 1.5");
-            Game.Age(server, first.Data);
-            Game.EditState(server, s => s["letters"]["L1"] = JObject.FromObject(new
-            {
-                letterID = "L1", userID = "writer", nickname = "Hana", message = "Help me with my boss", paper = 201, createdAt = 1,
-            }));
-            var game = new Game(server, first.Data, "--link", "https://stand-in.app.link/?id=L1&type=letter");
-            var seen = Until(game, "[LetterReadController]");
+            var game = Game.Player(Game.Quiet(), xp: 0, seed: (s, _) => Game.Letter(s, "L1", "writer", "Help me with my boss", "Hana"),
+                link: "https://stand-in.app.link/?id=L1&type=letter");
+            var seen = game.Until("[LetterReadController]");
             Assert.DoesNotContain("[Title]", seen.Substring(seen.LastIndexOf("== screen")));
             Assert.Contains("bird: letter_bird skin=yellow", seen);
             Assert.Contains("Help me with my boss", seen.Substring(seen.IndexOf("[LetterReadController]")));
@@ -145,7 +101,7 @@ namespace Tests
             };
             foreach (var (config, key, url) in cases)
             {
-                var game = new Game(Calm(config));
+                var game = new Game(Game.Quiet(changes: config));
                 var screen = game.Run("wait 2\nscreen");
                 Assert.Contains(Game.Text(key), screen);
                 screen = game.Run("tap StandardPopupController.Ok\nwait 1\nscreen");
@@ -157,13 +113,11 @@ namespace Tests
         [Fact]
         public void PrivacyPolicyOpensTheJapaneseOrEnglishPage()
         {
-            var server = Calm();
+            var server = Game.Quiet();
             var first = new Game(server);
             Assert.Contains("url opened: https://lanvirix.com/privacy/ja.html", first.Run("wait 1.5\ntap TitleScene.OnPrivacyPolicyClicked\nscreen"));
             Game.Age(server, first.Data);
-            var game = first.Restart();
-            game.Run("wait 1.5\ntap TitleScene.OnStartClicked\nwait 1");
-            game.Listen();
+            var game = first.Return();
             game.Run("tap TutorialController.CheckTutorial settings");
             game.Listen();
             game.Run("tap SettingPopupController.onLanguageClicked\ntap LanguagePopupController.SelectLanguage en\nwait 3.5");
@@ -174,7 +128,7 @@ namespace Tests
         [Fact]
         public void NetworkErrorPopupTellsARefusalFromAServerFailure()
         {
-            var server = Calm();
+            var server = Game.Quiet();
             var game = Game.Player(server, 0);
             game.Run("tap TutorialController.CheckTutorial letter");
             game.Listen();
