@@ -66,6 +66,7 @@ namespace Tests
             screen = game.Run("tap ShopPopupController.OnRestoreClicked\nwait 1\nscreen");
             Assert.Contains("text _goodCigaretteCount \"40\"", screen);
             Assert.Equal(40, (int)game.Account()["hc"]);
+            Assert.Contains("ShopCellController", game.Run("tap TutorialController.CheckTutorial shop\nwait 0.5\nscreen"));
         }
 
         [Fact]
@@ -134,9 +135,13 @@ namespace Tests
             {
                 Models.Fresh();
                 GameServer.Server.Folder = Game.NewFolder();
+                var errors = new List<ShopModel.ShopError>();
+                var shop = new ShopModel();
+                Models.Frames();
+                shop.FinalizePendingPurchases(null, (error, message) => errors.Add(error));
                 TestStore.Pay(AdsRemoval);
                 TestStore.Pay(Gems);
-                var shop = new ShopModel();
+                shop = new ShopModel();
                 Models.Frames();
                 Assert.True(shop.IsPurchased(AdsRemoval));
                 Assert.True(shop.HasPendingPurchases());
@@ -145,8 +150,6 @@ namespace Tests
                 var state = Game.State(GameServer.Server.Folder);
                 Assert.Equal(30 + 55, (int)((JObject)state["players"]).Properties().Single().Value["hc"]);
 
-                var errors = new List<ShopModel.ShopError>();
-                shop.FinalizePendingPurchases(null, (error, message) => errors.Add(error));
                 shop.BuyProductID(AdsRemoval, null, (error, message) => errors.Add(error));
                 Models.Frames();
                 Assert.Equal(new[] { ShopModel.ShopError.NoPending, ShopModel.ShopError.PaymentDeclined }, errors);

@@ -215,8 +215,8 @@ namespace UnityEngine.Purchasing
         {
             if (!unconfirmed.Remove(p.definition.id)) return;
             Debug.Log($"IAP: transaction {p.transactionID} of {p.definition.id} confirmed");
-            if (p.definition.type == ProductType.Consumable) p.receipt = null;
-            else owned[p.definition.id] = p.transactionID;
+            // A confirmed consumable keeps its receipt until the app starts again, as in Unity IAP.
+            if (p.definition.type != ProductType.Consumable) owned[p.definition.id] = p.transactionID;
         }
 
         public T GetExtension<T>() where T : IStoreExtension => this is T t ? t : default;
