@@ -525,7 +525,7 @@ namespace UnityEngine
             for (var t = from.GetType(); t != typeof(Behaviour) && t != typeof(Component) && t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    bool serialized = (f.IsPublic && !f.IsNotSerialized) || f.IsDefined(typeof(SerializeField), false);
+                    bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), false);
                     if (!serialized || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
                     if (f.GetValue(from) is Events.UnityEventBase ev)
                     {
