@@ -22,8 +22,6 @@ namespace Spine
         public float TimeScale { get; set; } = 1;
         /// <summary>The animation's duration.</summary>
         public float AnimationEnd => animation.Duration;
-        /// <summary>Seconds this entry has played (its own time, after TimeScale).</summary>
-        public float TrackTime { get; internal set; }
 
         internal float cycleTime;   // time within the current cycle
         internal bool completed;    // a one-shot that reached its end
@@ -81,7 +79,6 @@ namespace Spine
         void Advance(TrackEntry entry, float delta)
         {
             if (delta <= 0) return;
-            entry.TrackTime += delta;
             float duration = entry.AnimationEnd;
             if (!entry.Loop)
             {

@@ -279,8 +279,6 @@ namespace UnityEngine
             if (!was && now) Engine.Activate(gameObject);
             else if (was && !now) Engine.Deactivate(gameObject);
         }
-
-        public Transform Find(string n) => children.FirstOrDefault(c => c.name == n);
     }
 
     public class RectTransform : Transform

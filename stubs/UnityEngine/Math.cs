@@ -10,8 +10,6 @@ namespace UnityEngine
         public static Vector2 zero => new Vector2(0, 0);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-        public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
-        public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public override string ToString() => $"({x:0.##}, {y:0.##})";
     }
 
@@ -74,11 +72,8 @@ namespace UnityEngine
         public const float PI = (float)Math.PI;
         public static float Min(float a, float b) => Math.Min(a, b);
         public static int Min(int a, int b) => Math.Min(a, b);
-        public static float Abs(float f) => Math.Abs(f);
         public static int Abs(int i) => Math.Abs(i);
-        public static float Clamp(float v, float min, float max) => Math.Clamp(v, min, max);
-        public static int Clamp(int v, int min, int max) => Math.Clamp(v, min, max);
-        public static float Clamp01(float v) => float.IsNaN(v) ? v : Math.Clamp(v, 0f, 1f);
+        public static float Clamp01(float v) => Math.Clamp(v, 0f, 1f);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
         public static float Sin(float f) => (float)Math.Sin(f);
         public static float Cos(float f) => (float)Math.Cos(f);

@@ -108,10 +108,9 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
-        public bool isPaused { get; private set; }
-        public void Play() { isPlaying = true; isPaused = false; }
-        public void Stop() { isPlaying = false; isPaused = false; }
-        public void Pause() { if (isPlaying) { isPlaying = false; isPaused = true; } }
+        public void Play() => isPlaying = true;
+        public void Stop() => isPlaying = false;
+        public void Pause() => isPlaying = false;
         public void Clear(bool withChildren = true) { }
     }
 
