@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -29,7 +30,8 @@ public static class ProfanityFilter
         // two characters.
         var normalized = new StringBuilder();
         var starts = new List<int>();
-        for (int i = 0; i < text.Length;)
+        int i = 0;
+        while (i < text.Length)
         {
             int length = i + 1 < text.Length && KataHira.Normalize(text.Substring(i, 2)).Length == 1 ? 2 : 1;
             normalized.Append(KataHira.Normalize(text.Substring(i, length)).ToLowerInvariant());
@@ -42,12 +44,14 @@ public static class ProfanityFilter
         string n = normalized.ToString();
         foreach (var word in words)
         {
-            for (int at = n.IndexOf(word, System.StringComparison.Ordinal); at >= 0; at = n.IndexOf(word, at + word.Length, System.StringComparison.Ordinal))
+            int at = n.IndexOf(word, StringComparison.Ordinal);
+            while (at >= 0)
             {
                 for (int c = starts[at]; c < starts[at + word.Length]; c++)
                 {
                     masked[c] = '*';
                 }
+                at = n.IndexOf(word, at + word.Length, StringComparison.Ordinal);
             }
         }
         return new string(masked);

@@ -288,7 +288,6 @@ namespace Tests
                     return ai.DecideAction().Type;
                 }
 
-                UnityEngine.Random.InitState(13);
                 config.OjisanActions = new Dictionary<string, int> { ["smoke"] = 1, ["conversation"] = 0, ["pokipoki"] = 3 };
                 var picks = Enumerable.Range(0, 400).Select(_ => Next()).ToList();
                 Assert.InRange(picks.Count(a => a == ActionType.Smoke), 60, 140);

@@ -18,11 +18,10 @@ namespace Amazon
     {
         public enum HttpClientOption
         {
-            UnityWWW,
             UnityWebRequest,
         }
 
-        public static HttpClientOption HttpClient { get; set; } = HttpClientOption.UnityWWW;
+        public static HttpClientOption HttpClient { get; set; }
     }
 
     public class RegionEndpoint

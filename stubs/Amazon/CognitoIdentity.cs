@@ -23,12 +23,10 @@ namespace Amazon.CognitoIdentity
     {
         public const string IdentityFileName = "cognito_identity";
 
-        public string IdentityPoolId { get; }
         public RegionEndpoint Region { get; }
 
         public CognitoAWSCredentials(string identityPoolId, RegionEndpoint region)
         {
-            IdentityPoolId = identityPoolId;
             Region = region;
         }
 

@@ -12,8 +12,6 @@ namespace Amazon.Lambda
     public enum InvocationType
     {
         RequestResponse,
-        Event,
-        DryRun,
     }
 
     public class AmazonLambdaClient
@@ -42,16 +40,15 @@ namespace Amazon.Lambda
                     string answer = GameServer.Server.Handle(_credentials.GetIdentityId(), request.Payload);
                     response = new InvokeResponse
                     {
-                        StatusCode = 200,
                         Payload = new MemoryStream(Encoding.UTF8.GetBytes(answer)),
                     };
                 }
                 catch (Exception e)
                 {
-                    error = new AmazonServiceException("Lambda function " + request.FunctionName + " failed: " + e.Message, e, "Unhandled");
+                    error = new AmazonServiceException("Lambda function " + request.FunctionName + " failed: " + e.Message, e);
                 }
             }
-            Device.NextFrame(() => callback?.Invoke(new AmazonServiceResult<InvokeRequest, InvokeResponse>(request, response, error)));
+            Device.NextFrame(() => callback?.Invoke(new AmazonServiceResult<InvokeRequest, InvokeResponse>(response, error)));
         }
     }
 }
@@ -67,7 +64,6 @@ namespace Amazon.Lambda.Model
 
     public class InvokeResponse
     {
-        public int StatusCode { get; set; }
         public MemoryStream Payload { get; set; }
     }
 }

@@ -9,13 +9,11 @@ namespace Amazon.Runtime
     /// <summary>Outcome of one call: Response when it worked, Exception when it did not.</summary>
     public class AmazonServiceResult<TRequest, TResponse>
     {
-        public TRequest Request { get; }
         public TResponse Response { get; }
         public Exception Exception { get; }
 
-        public AmazonServiceResult(TRequest request, TResponse response, Exception exception)
+        public AmazonServiceResult(TResponse response, Exception exception)
         {
-            Request = request;
             Response = response;
             Exception = exception;
         }
@@ -25,12 +23,9 @@ namespace Amazon.Runtime
     /// does not exist).</summary>
     public class AmazonServiceException : Exception
     {
-        public string ErrorCode { get; }
-
-        public AmazonServiceException(string message, Exception innerException = null, string errorCode = null)
+        public AmazonServiceException(string message, Exception innerException = null)
             : base(message, innerException)
         {
-            ErrorCode = errorCode;
         }
     }
 }

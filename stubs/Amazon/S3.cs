@@ -15,7 +15,7 @@ namespace Amazon.S3
 
     public class AmazonS3Exception : AmazonServiceException
     {
-        public AmazonS3Exception(string message, string errorCode) : base(message, null, errorCode)
+        public AmazonS3Exception(string message) : base(message)
         {
         }
     }
@@ -30,7 +30,6 @@ namespace Amazon.S3
         /// callback comes on the next frame.</summary>
         public void GetObjectAsync(string bucketName, string key, AmazonServiceCallback<GetObjectRequest, GetObjectResponse> callback)
         {
-            var request = new GetObjectRequest { BucketName = bucketName, Key = key };
             GetObjectResponse response = null;
             Exception error = null;
             if (Device.Offline)
@@ -44,17 +43,15 @@ namespace Amazon.S3
                 {
                     response = new GetObjectResponse
                     {
-                        BucketName = bucketName,
-                        Key = key,
                         ResponseStream = new MemoryStream(File.ReadAllBytes(path)),
                     };
                 }
                 else
                 {
-                    error = new AmazonS3Exception("NoSuchKey: " + bucketName + "/" + key, "NoSuchKey");
+                    error = new AmazonS3Exception("NoSuchKey: " + bucketName + "/" + key);
                 }
             }
-            Device.NextFrame(() => callback?.Invoke(new AmazonServiceResult<GetObjectRequest, GetObjectResponse>(request, response, error)));
+            Device.NextFrame(() => callback?.Invoke(new AmazonServiceResult<GetObjectRequest, GetObjectResponse>(response, error)));
         }
     }
 }
@@ -63,14 +60,10 @@ namespace Amazon.S3.Model
 {
     public class GetObjectRequest
     {
-        public string BucketName { get; set; }
-        public string Key { get; set; }
     }
 
     public class GetObjectResponse
     {
-        public string BucketName { get; set; }
-        public string Key { get; set; }
         public Stream ResponseStream { get; set; }
     }
 }

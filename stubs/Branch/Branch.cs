@@ -7,7 +7,7 @@ using System.Linq;
 using System.Net;
 using UnityEngine;
 
-public enum ContentIndexMode { PUBLIC, PRIVATE }
+public enum ContentIndexMode { PUBLIC }
 
 public class BranchContentMetadata
 {

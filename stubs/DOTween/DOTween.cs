@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace DG.Tweening
 {
-    public enum Ease { Linear, InQuad, OutQuad, InCirc, OutCirc }
+    public enum Ease { OutQuad, InCirc, OutCirc }
 
     public abstract class Tween
     {
@@ -29,7 +29,6 @@ namespace DG.Tweening
         {
             switch (ease)
             {
-                case Ease.InQuad: return p * p;
                 case Ease.OutQuad: return p * (2 - p);
                 case Ease.InCirc: return 1 - (float)Math.Sqrt(1 - p * p);
                 case Ease.OutCirc: return (float)Math.Sqrt(1 - (p - 1) * (p - 1));

@@ -14,36 +14,29 @@ namespace GoogleMobileAds.Api
 {
     public class AdRequest
     {
-        internal IReadOnlyList<string> TestDevices { get; }
-        AdRequest(List<string> testDevices) { TestDevices = testDevices; }
+        AdRequest() { }
 
         public class Builder
         {
-            readonly List<string> testDevices = new List<string>();
-            public Builder AddTestDevice(string deviceId) { testDevices.Add(deviceId); return this; }
-            public AdRequest Build() => new AdRequest(testDevices.ToList());
+            public Builder AddTestDevice(string deviceId) => this;
+            public AdRequest Build() => new AdRequest();
         }
     }
 
     public class AdSize
     {
-        internal readonly int width, height;
-        AdSize(int width, int height) { this.width = width; this.height = height; }
-        public static readonly AdSize Banner = new AdSize(320, 50);
+        AdSize() { }
+        public static readonly AdSize Banner = new AdSize();
     }
 
-    public enum AdPosition { Top, Bottom }
+    public enum AdPosition { Bottom }
 
     public class AdFailedToLoadEventArgs : EventArgs
     {
         public string Message { get; internal set; }
     }
 
-    public class Reward : EventArgs
-    {
-        public string Type { get; internal set; }
-        public double Amount { get; internal set; }
-    }
+    public class Reward : EventArgs { }
 
     /// <summary>Setup member for the host: what is on the device's screen, and the player's close
     /// button.</summary>
@@ -251,7 +244,7 @@ namespace GoogleMobileAds.Api
                 if (ranToEnd)
                 {
                     Debug.Log("Ads: rewarded video rewards the player");
-                    owner.OnAdRewarded?.Invoke(owner, new Reward { Type = "reward", Amount = 1 });
+                    owner.OnAdRewarded?.Invoke(owner, new Reward());
                 }
                 owner.OnAdClosed?.Invoke(owner, EventArgs.Empty);
             }

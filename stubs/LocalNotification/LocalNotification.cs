@@ -7,18 +7,10 @@ using UnityEngine;
 
 public static class LocalNotification
 {
-    /// <summary>A button on a notification.</summary>
-    public class Action
-    {
-        public string Identifier, Title;
-        public Action(string identifier, string title) { Identifier = identifier; Title = title; }
-    }
-
     public class Notification
     {
         public int Id;
         public long DelayMs;
-        public DateTime Due;
         public string Title, Message;
     }
 
@@ -30,9 +22,9 @@ public static class LocalNotification
     /// <summary>Schedules (or replaces) notification id to show after delayMs.</summary>
     public static void SendNotification(int id, long delayMs, string title, string message, Color32 bgColor,
         bool sound = true, bool vibrate = true, bool lights = true, string bigIcon = "", string soundName = null,
-        string channel = "default", params Action[] actions)
+        string channel = "default")
     {
-        scheduled[id] = new Notification { Id = id, DelayMs = delayMs, Due = DateTime.Now.AddMilliseconds(delayMs), Title = title, Message = message };
+        scheduled[id] = new Notification { Id = id, DelayMs = delayMs, Title = title, Message = message };
         Debug.Log($"LocalNotification: scheduled {id} in {TimeSpan.FromMilliseconds(delayMs)}: {title} / {message}");
     }
 

@@ -10,7 +10,7 @@ public static class NativeShare
 {
     public class SharedItem
     {
-        public string Folder, Subject, Text, File, MimeType;
+        public string Subject, Text, File, MimeType;
     }
 
     /// <summary>Setup member for the host: everything shared this session, in order.</summary>
@@ -39,7 +39,7 @@ public static class NativeShare
         lines.Add(body);
         File.WriteAllText(Path.Combine(folder, "share.txt"), string.Join("\n", lines) + "\n");
 
-        Shared.Add(new SharedItem { Folder = folder, Subject = subject, Text = body, File = copy, MimeType = mimeType });
+        Shared.Add(new SharedItem { Subject = subject, Text = body, File = copy, MimeType = mimeType });
         Debug.Log($"NativeShare: shared \"{subject}\" to {folder}");
     }
 }

@@ -13,10 +13,10 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType { Consumable, NonConsumable, Subscription }
     public enum PurchaseProcessingResult { Complete, Pending }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum InitializationFailureReason { PurchasingUnavailable }
     public enum PurchaseFailureReason
     {
-        PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid,
+        PurchasingUnavailable, ExistingPurchasePending, SignatureInvalid,
         UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown
     }
 

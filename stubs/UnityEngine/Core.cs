@@ -65,9 +65,7 @@ namespace UnityEngine
         internal bool activeSelfField = true;
         public Transform transform { get; internal set; }
         public string tag = "Untagged";
-        public int layer;
 
-        public GameObject() : this("GameObject") { }
         public GameObject(string name, params Type[] types)
         {
             this.name = name;
@@ -174,7 +172,6 @@ namespace UnityEngine
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
-        public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -192,7 +189,6 @@ namespace UnityEngine
                 if (value) Engine.Enable(this); else Engine.Disable(this);
             }
         }
-        public bool isActiveAndEnabled => _enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -204,11 +200,6 @@ namespace UnityEngine
             Engine.Step(co);
             if (!co.done) Engine.coroutines.Add(co);
             return co;
-        }
-
-        public void StopAllCoroutines()
-        {
-            foreach (var co in Engine.coroutines.Where(c => c.owner == this)) co.done = true;
         }
 
         public static void print(object message) => Debug.Log(message);
@@ -248,8 +239,6 @@ namespace UnityEngine
 
         public override Transform transform => this;
         public Transform parent { get => parentField; set => SetParent(value, true); }
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
         public Vector3 lossyScale => parentField == null ? localScale : Vector3.Scale(parentField.lossyScale, localScale);

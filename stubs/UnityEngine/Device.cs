@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     public enum RuntimePlatform { OSXPlayer = 1, IPhonePlayer = 8, Android = 11 }
     public enum SystemLanguage { English = 10, Japanese = 22 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork = 2 }
 
     public static class Time
     {
@@ -59,7 +59,7 @@ namespace UnityEngine
         /// <summary>Device storage; the host sets it from --data.</summary>
         public static string persistentDataPath { get; set; } = Path.GetFullPath("data");
         public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.Japanese;
+        public static SystemLanguage systemLanguage { get; } = SystemLanguage.Japanese;
         /// <summary>The device's network; the host switches it off for --offline.</summary>
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         /// <summary>Every URL opened, in order (there is no browser).</summary>
@@ -118,7 +118,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize = 5;
-        public RenderTexture targetTexture;
 
         public static Camera main => Engine.Objects.Where(o => o.tag == "MainCamera" && o.activeInHierarchy)
             .Select(o => o.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
@@ -137,7 +136,7 @@ namespace UnityEngine
             return new Vector3((w.x - c.x) * PixelsPerUnit + Screen.width / 2f, (w.y - c.y) * PixelsPerUnit + Screen.height / 2f, w.z - c.z);
         }
 
-        public Ray ScreenPointToRay(Vector3 p) => new Ray(ScreenToWorldPoint(new Vector3(p.x, p.y, 0)), new Vector3(0, 0, 1));
+        public Ray ScreenPointToRay(Vector3 p) => new Ray(ScreenToWorldPoint(new Vector3(p.x, p.y, 0)));
 
         /// <summary>The renderer is a stand-in: nothing is drawn.</summary>
         public void Render() { }
@@ -170,7 +169,7 @@ namespace UnityEngine
             var target = Engine.Objects.Where(o => o.activeInHierarchy && !o.destroyPending)
                 .SelectMany(o => o.GetComponents<Collider>()).Where(c => c.enabled && c.Contains(ray.origin))
                 .OrderBy(c => c.transform.position.z).FirstOrDefault();
-            hit = new RaycastHit { transform = target?.transform, collider = target, point = ray.origin };
+            hit = new RaycastHit { transform = target?.transform };
             return target != null;
         }
     }

@@ -56,15 +56,13 @@ namespace UnityEngine
 
     public struct Ray
     {
-        public Vector3 origin, direction;
-        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction; }
+        public Vector3 origin;
+        public Ray(Vector3 origin) { this.origin = origin; }
     }
 
     public struct RaycastHit
     {
         public Transform transform;
-        public Collider collider;
-        public Vector3 point;
     }
 
     public static class Mathf
@@ -82,7 +80,6 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random rng = new System.Random();
-        public static void InitState(int seed) => rng = new System.Random(seed);
         /// <summary>int bounds: max excluded; an empty range gives min.</summary>
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
         public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);

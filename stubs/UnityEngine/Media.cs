@@ -84,8 +84,7 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, name = "texture " + texture.width + "x" + texture.height };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { name = "texture " + texture.width + "x" + texture.height };
     }
 
     public class Material : Object { }
@@ -128,7 +127,6 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         public bool interactable = true;
-        public float alpha = 1;
     }
 
     public class AnimationEvent
@@ -199,19 +197,14 @@ namespace UnityEngine
     /// texture.</summary>
     public class WWW : CustomYieldInstruction
     {
-        public string url { get; }
         public byte[] bytes { get; }
-        public string error => null;
-        public bool isDone => true;
         public override bool keepWaiting => false;
 
         public WWW(string url)
         {
-            this.url = url;
             bytes = url.StartsWith("file:") && File.Exists(new Uri(url).LocalPath) ? File.ReadAllBytes(new Uri(url).LocalPath) : new byte[0];
         }
 
-        public string text => System.Text.Encoding.UTF8.GetString(bytes);
         public Texture2D texture => Texture2D.Decode(bytes) ?? new Texture2D(8, 8);
 
         public static string EscapeURL(string s) => System.Net.WebUtility.UrlEncode(s);
