@@ -4,6 +4,7 @@ using System.Linq;
 using Model;
 using System;
 using Firebase.Messaging;
+using Firebase.Extensions;
 
 /// <summary>
 /// Schedules and cancels the game's local reminders and stores the Firebase push token. Fixed IDs:
@@ -215,6 +216,10 @@ public class NotificationManager : MonoBehaviour
 
     public void RegisterDevice()
     {
+        FirebaseMessaging.GetTokenAsync().ContinueWithOnMainThread(task =>
+        {
+            ModelManager.GetData<UserModel>().SetDeviceToken(task.Result);
+        });
     }
 
     public void UnregisterDevice()

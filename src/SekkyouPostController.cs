@@ -86,8 +86,12 @@ public class SekkyouPostController : MonoBehaviour
 
     public void SekkyouButtonClicked()
     {
-        // Only the current page is filtered here; other pages keep their stored text.
-        _comments[_currentIndex] = ProfanityFilter.Filter(_uiInput.text);
+        // The current page is stored first, then every page is filtered.
+        _comments[_currentIndex] = _uiInput.text;
+        for (int i = 0; i < _comments.Length; i++)
+        {
+            _comments[i] = ProfanityFilter.Filter(_comments[i]);
+        }
         _sekkyouSuccess = true;
         GetComponent<Animation>().Play("ExitSekkyouPostScene");
     }

@@ -19,7 +19,8 @@ namespace Tests
         {
             var game = Game.Player(server, 30, seed: (state, id) => change?.Invoke((JObject)state["players"][id]), listen: false);
             game.Until(Game.Text("story_1_talk_3"));
-            game.Run("touch\nwait 1");
+            game.Run("touch");
+            game.Until("button TutorialController.CheckTutorial", touch: false);
             return game;
         }
 
@@ -123,17 +124,18 @@ namespace Tests
         {
             var game = Home(Game.Quiet());
             Assert.NotEqual("", (string)game.Account()["deviceToken"]);
-            var screen = game.Run("tap TutorialController.CheckTutorial settings\nwait 0.3\ntap SettingPopupController.OnNotificationClicked\nwait 0.3\nscreen");
-            Assert.Contains("\nnotification 100 in", screen);
-            Assert.Matches("\nnotification 100[13] in", screen);
-            screen = game.Run("toggle NotificationPopupController.fullNotificationToggle off\ntoggle NotificationPopupController.reminderNotificationToggle off\nscreen");
+            game.Run("tap TutorialController.CheckTutorial settings\nwait 0.3\ntap SettingPopupController.OnNotificationClicked\nwait 0.3");
+            var screen = game.Run("toggle NotificationPopupController.fullNotificationToggle off\ntoggle NotificationPopupController.reminderNotificationToggle off\nscreen");
             Assert.DoesNotContain("\nnotification ", screen);
             screen = game.Run("toggle NotificationPopupController.fullNotificationToggle on\ntoggle NotificationPopupController.reminderNotificationToggle on\nscreen");
             Assert.Contains("\nnotification 100 in", screen);
             Assert.Matches("\nnotification 100[13] in", screen);
 
-            game.Run("toggle NotificationPopupController.replyNotificationToggle off\nwait 6");
-            Assert.Equal("", (string)game.Account()["deviceToken"]);
+            var token = (string)game.Account()["deviceToken"];
+            game.Run("toggle NotificationPopupController.replyNotificationToggle off");
+            Assert.True(game.RunUntil(() => (string)game.Account()["deviceToken"] == ""));
+            game.Run("toggle NotificationPopupController.replyNotificationToggle on");
+            Assert.True(game.RunUntil(() => (string)game.Account()["deviceToken"] == token));
         }
 
         [Fact]

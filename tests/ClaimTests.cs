@@ -32,7 +32,7 @@ namespace Tests
         public void PendingLectureShowsTheLoveLetterAndATimerThenTheClaimButtonAndBadge()
         {
             var server = Game.NewFolder();
-            var me = Lectured(server, new { claimTime = 12 });
+            var me = Lectured(server, new { claimTime = 60 });
             var screen = me.Screen();
             Assert.Contains("button TutorialController.CheckTutorial claim", screen);
             Assert.DoesNotContain("text Count", screen);
@@ -42,7 +42,7 @@ namespace Tests
             Assert.Contains($"text _timerText \"{string.Format(Game.Text("ui_claim_timer"), "0h 0m ")}", screen);
             Assert.DoesNotContain("PendingLectureCell.OnClaimClicked", screen);
 
-            me.Until("text Count \"1\"", touch: false);
+            me.Until("text Count \"1\"", 90, touch: false);
             screen = me.Screen();
             Assert.Contains("button PendingLectureCell.OnClaimClicked", screen);
             Assert.DoesNotContain("_timerText", screen);
@@ -68,6 +68,7 @@ namespace Tests
             Assert.Contains("text greatCount \"1\"", screen);
             Assert.Contains("image faceImage ui/face3", screen);
             Assert.DoesNotContain("button TutorialController.CheckTutorial claim", screen);
+            Assert.DoesNotContain("text Count", screen);
 
             screen = me.Run("tap ClaimResultController.Close\nwait 2\nscreen");
             Assert.Contains("ojisan: receiving_love", screen);

@@ -121,6 +121,17 @@ namespace Tests
             return seen.ToString();
         }
 
+        /// <summary>Runs frames until `done` holds, for at most `seconds`; whether it held.</summary>
+        public bool RunUntil(Func<bool> done, double seconds = 30)
+        {
+            for (var clock = Stopwatch.StartNew(); !done(); Run("wait 0.3"))
+                if (clock.Elapsed.TotalSeconds > seconds) return false;
+            return true;
+        }
+
+        /// <summary>The app goes to the background and back: coming back saves the game at once.</summary>
+        public void Save() => Run("pause\nresume");
+
         /// <summary>Until a screen shows the text.</summary>
         public string Until(string text, double seconds = 30, bool touch = true) => Until(s => s.Contains(text), null, seconds, touch);
 

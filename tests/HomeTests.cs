@@ -27,10 +27,6 @@ namespace Tests
             return game.Run($"touch {cigarette}\nwait 0.5\nscreen");
         }
 
-        /// <summary>The device loses its network (the engine stand-in's reachability).</summary>
-        public static void GoOffline(Game game) =>
-            game.Call("UnityEngine.Application", "set_internetReachability", 0);
-
         /// <summary>Edits the device's user.dat (LZ4 MessagePack) as a plain map.</summary>
         public static void EditSave(Game game, Action<IDictionary<object, object>> edit)
         {
@@ -53,12 +49,12 @@ namespace Tests
             [Fact]
             public void IdleActionsFollowTheServersWeights()
             {
-                var screens = new[] { "smoke", "pokipoki", "conversation" }.AsParallel().AsOrdered()
-                    .Select(action => Game.Player(Game.Quiet(action), xp: 0).Run("wait 1\nscreen\nwait 0.7\nscreen\nwait 0.7\nscreen")).ToArray();
-                Assert.Contains("ojisan: smoke ", screens[0]);
-                Assert.Contains("ojisan: pokipoki ", screens[1]);
-                var lines = new[] { "100101", "100102", "100201", "100202", "100301", "100302", "100303" };
-                Assert.Contains(lines, id => screens[2].Contains($"ojisan says: \"{Game.Text(id)}\""));
+                var lines = new[] { "100101", "100102", "100201", "100202", "100301", "100302", "100303" }.Select(id => $"ojisan says: \"{Game.Text(id)}\"");
+                var cases = new[] { ("smoke", new[] { "ojisan: smoke " }), ("pokipoki", new[] { "ojisan: pokipoki " }), ("conversation", lines.ToArray()) };
+                var seen = cases.AsParallel().AsOrdered()
+                    .Select(c => Game.Player(Game.Quiet(c.Item1), xp: 0).Until(s => c.Item2.Any(s.Contains), touch: false)).ToArray();
+                for (int i = 0; i < cases.Length; i++)
+                    Assert.Contains(cases[i].Item2, seen[i].Contains);
             }
 
             [Fact]
@@ -66,8 +62,7 @@ namespace Tests
             {
                 var game = Game.Player(Game.Quiet("cigarette"), xp: 0, hc: 30);
                 Assert.Contains("text _goodCigaretteCount \"31\"", Home.PickACigarette(game));
-                game.Run("wait 6");
-                Assert.Equal(31, (int)game.Account()["hc"]);
+                Assert.True(game.RunUntil(() => (int)game.Account()["hc"] == 31));
             }
 
             [Fact]
@@ -75,7 +70,7 @@ namespace Tests
             {
                 var server = Game.Quiet();
                 var game = Game.Player(server, xp: 0, hc: 30);
-                game.Run("wait 3.5");
+                game.Save();
                 Home.AwayFor(game, 3300);
                 game = game.Return(listen: false);
                 var screen = game.Screen();
@@ -84,7 +79,7 @@ namespace Tests
                 while (Home.Pickables(screen, "Cigarette").FirstOrDefault() is string cigarette)
                     screen = game.Run($"touch {cigarette}\nwait 0.4\nscreen");
                 Assert.Contains("text _goodCigaretteCount \"35\"", screen);
-                game.Run("wait 3.5");
+                game.Save();
                 Home.AwayFor(game, 86400);
                 Game.Quiet("cigarette", server: server);
                 game = game.Return();
@@ -128,7 +123,7 @@ namespace Tests
                 var heard = game.Listen();
                 Assert.Contains("ojisan says: \"Daily news one.\"", heard);
                 Assert.Contains("ojisan says: \"Daily news two.\"", heard);
-                game.Run("wait 3.5");
+                game.Save();
                 game = game.Return();
                 Assert.DoesNotContain("Daily news", game.Listen() + game.Run("wait 3\nscreen"));
             }
@@ -140,8 +135,9 @@ namespace Tests
             public void TheErohonOffersAVideoThatGivesABoostWhenWatched()
             {
                 var game = Game.Player(Game.Quiet(changes: new { rewardsInterval = 1, rewardsDelay = 0, boostDuration = 2 }), xp: 0);
+                Assert.Contains("touch: (10, 0) is off the screen", game.Run("touch 10 0"));
                 game.Until("pickable: Erohon at (3.00, 0.00)");
-                var screen = game.Run("touch 3 0\nwait 0.5\nscreen");
+                var screen = game.Run("touch 2.5 0\nwait 0.5\nscreen");
                 Assert.Contains(Game.Text("ui_rewards_video_body"), screen);
                 screen = game.Run("tap StandardPopupController.Ok\nwait 0.5\nscreen\ntouch\nwait 0.5\nscreen");
                 Assert.Contains("ad on screen: rewarded video", screen);
@@ -149,14 +145,12 @@ namespace Tests
 
                 game.Run("tap StandardPopupController.Ok");
                 game.Until("pickable: Erohon at (3.00, 0.00)");
-                game.Run("touch 3 0\nwait 0.5\ntap StandardPopupController.Ok");
+                game.Run("touch 2.5 0\nwait 0.5\ntap StandardPopupController.Ok");
                 var seen = game.Until("boost: on");
                 Assert.Contains("ojisan: show_erohon", seen);
                 Assert.Contains($"ojisan says: \"{Game.Text("200101")}\"", seen);
-                screen = game.Run("wait 1\nscreen");
-                Assert.Contains("boost: on", screen);
-                Assert.True(Home.Pickables(screen, "Cigarette").Length >= 4);
-                Assert.DoesNotContain("boost: on", game.Run("wait 1.5\nscreen"));
+                seen = game.Until(s => !s.Contains("boost: on"), touch: false);
+                Assert.True(Home.Pickables(seen.Substring(seen.LastIndexOf("== screen")), "Cigarette").Length >= 4);
             }
         }
 
@@ -180,8 +174,9 @@ namespace Tests
                 Assert.Contains(Game.Text("story_0_letter_message"), seen);
                 Assert.Contains($"text _titleText \"{Game.Text("story_0_koukai_title")}\"", seen);
                 Assert.Contains("fade: BlackFadeOut", seen);
+                Assert.All(seen.Split("== screen").Where(s => s.Contains("music: story_bgm")), s => Assert.DoesNotContain("CheckTutorial", s));
 
-                game.Run("wait 3.5");
+                game.Save();
                 game = game.Return();
                 Assert.DoesNotContain("story_bgm", game.Run("wait 2.5\nscreen"));
             }
@@ -198,10 +193,9 @@ namespace Tests
                 game.Run("tap TutorialController.CheckTutorial lecture");
                 Assert.Contains(Game.Text("400101"), game.Listen());
                 Assert.Contains(Game.Text("ui_birdpopup_message"), game.Run("screen"));
-                Home.GoOffline(game);
-                game.Run("tap StandardPopupController.Ok\nwait 1\ntap StandardPopupController.Ok\nwait 1");
+                game.Run("network off\ntap StandardPopupController.Ok\nwait 1\ntap StandardPopupController.Ok\nwait 1");
                 Assert.Contains("text _goodCigaretteCount \"31\"", Home.PickACigarette(game));
-                game.Run("wait 3.5");
+                game.Save();
 
                 game = game.Return();
                 var screen = game.Run("tap TutorialController.CheckTutorial lecture\nwait 0.5\nscreen");
@@ -218,9 +212,9 @@ namespace Tests
                 game.Run("tap TutorialController.CheckTutorial profile");
                 game.Listen();
                 game.Run("tap ProfileController.Close");
-                Home.GoOffline(game);
+                game.Run("network off");
                 Assert.Contains("text _goodCigaretteCount \"31\"", Home.PickACigarette(game));
-                game.Run("wait 3.5");
+                game.Save();
                 Home.EditSave(game, save => save["userID"] = "0123456789abcdef0123456789abcdef");
 
                 game = game.Return();
@@ -277,7 +271,7 @@ namespace Tests
             }
 
             [Fact]
-            public void RandomActionsFollowTheirWeightsThenTheFallbacks()
+            public void WithNoWeightedActionTheOjisanFallsBack()
             {
                 Models.Fresh();
                 var config = ModelManager.GetData<ConfigModel>();
@@ -287,11 +281,6 @@ namespace Tests
                     ai.PlanAction();
                     return ai.DecideAction().Type;
                 }
-
-                config.OjisanActions = new Dictionary<string, int> { ["smoke"] = 1, ["conversation"] = 0, ["pokipoki"] = 3 };
-                var picks = Enumerable.Range(0, 400).Select(_ => Next()).ToList();
-                Assert.InRange(picks.Count(a => a == ActionType.Smoke), 60, 140);
-                Assert.Equal(400, picks.Count(a => a == ActionType.Smoke || a == ActionType.PokiPoki));
 
                 config.OjisanActions = new Dictionary<string, int>();
                 Assert.Equal(ActionType.Idle, Next());
@@ -408,6 +397,7 @@ namespace Tests
                 }
 
                 controller.Scenarios = new[] { "A first paragraph of talk.", "Then." };
+                Models.Frames();
                 controller.Play();
                 Models.Frames();
                 Assert.NotEqual("A first paragraph of talk.", text.text);

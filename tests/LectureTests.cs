@@ -89,21 +89,21 @@ namespace Tests
             Assert.Contains("text _pagingText \"1/3\"", screen);
             Assert.Contains("button SekkyouPostController.SekkyouButtonClicked (disabled)", screen);
             screen = game.Run("type SekkyouPostController._uiInput Sleep early.\ntap SekkyouPostController.OnRightButtonClicked\ntap SekkyouPostController.OnRightButtonClicked\n" +
-                "type SekkyouPostController._uiInput Eat well.\ntap SekkyouPostController.OnLeftButtonClicked\ntap SekkyouPostController.OnLeftButtonClicked\nscreen");
+                "type SekkyouPostController._uiInput Eat well, ばかやろう.\ntap SekkyouPostController.OnLeftButtonClicked\ntap SekkyouPostController.OnLeftButtonClicked\nscreen");
             Assert.Contains("input _uiInput \"Sleep early.\"", screen);
             Assert.Contains("button SekkyouPostController.SekkyouButtonClicked\n", screen);
 
-            Send(game, "Sleep early.", "Eat well.");
+            Send(game, "Sleep early.", "Eat well, *****.");
             screen = game.Run("tap StandardPopupController.Cancel\nwait 1\ntap SekkyouPostController.OnRightButtonClicked\nscreen");
-            Assert.Contains("input _uiInput \"Eat well.\"", screen);
-            Send(game, "Sleep early.", "Eat well.");
+            Assert.Contains("input _uiInput \"Eat well, *****.\"", screen);
+            Send(game, "Sleep early.", "Eat well, *****.");
             screen = game.Run("tap StandardPopupController.Ok\nwait 1\nscreen");
             Assert.Contains("[SekkyouReactionController]", screen);
             Assert.Matches("lecture playing: .*\"I can't sleep\"", screen);
             Assert.Contains("button TutorialController.CheckTutorial claim", screen);
             Assert.Matches("notification 200 in 3[56]\\d\\ds", screen);
             var lecture = Game.State(game.Server)["lectures"].Values().Single();
-            Assert.Equal(new[] { "Sleep early.", "Eat well." }, lecture["comments"].ToObject<string[]>());
+            Assert.Equal(new[] { "Sleep early.", "Eat well, *****." }, lecture["comments"].ToObject<string[]>());
         }
 
         [Fact]

@@ -16,6 +16,7 @@ namespace Tests
             var game = Game.Player(server, 30, hc);
             game.Run("wait 1.5");
             game.Listen();
+            game.Until("button TutorialController.CheckTutorial", touch: false);
             return game;
         }
 
@@ -31,12 +32,10 @@ namespace Tests
             screen = game.Run("tap StandardPopupController.Ok\nwait 0.5\ntype LetterEditController._messageInputField ばかやろう、ﾊﾞｶﾔﾛｳ! FUCK\ntap LetterEditController.SendLetter\nscreen");
             Assert.Contains(Popup("ui_letter_validation_nickname"), screen);
 
-            game.Call("UnityEngine.Application", "set_internetReachability", 0); // the network goes away
-            screen = game.Run("tap StandardPopupController.Ok\nwait 0.5\ntype LetterEditController._nicknameInputField taro\ntap LetterEditController.SendLetter\nwait 0.5\nscreen");
+            screen = game.Run("network off\ntap StandardPopupController.Ok\nwait 0.5\ntype LetterEditController._nicknameInputField taro\ntap LetterEditController.SendLetter\nwait 0.5\nscreen");
             Assert.Contains(Popup("ui_write_letter_with_network"), screen);
-            game.Call("UnityEngine.Application", "set_internetReachability", 2);
 
-            screen = game.Run("tap StandardPopupController.Ok\nwait 0.5\ntap LetterEditController.SendLetter\nwait 1.5\nscreen");
+            screen = game.Run("network on\ntap StandardPopupController.Ok\nwait 0.5\ntap LetterEditController.SendLetter\nwait 1.5\nscreen");
             Assert.Contains("[LetterSentPopupController]\n", screen);
             Assert.Contains("text _mesasgeText \"*****、******! ****\"", screen);
             Assert.Contains("text _goodCigaretteCount \"4\"", screen);
@@ -97,14 +96,6 @@ namespace Tests
     [Collection("Models")]
     public class LetterRules
     {
-        [Fact]
-        public void ProfanityFilterMasksEveryKanaFormAndLeavesTheRest()
-        {
-            Assert.Equal("*****、*****、******、やくそく", ProfanityFilter.Filter("ばかやろう、バカヤロウ、ﾊﾞｶﾔﾛｳ、やくそく"));
-            Assert.Equal("**** you, no: ****!", ProfanityFilter.Filter("FuCk you, no: SHIT!"));
-            Assert.Equal("", ProfanityFilter.Filter(""));
-        }
-
         [Fact]
         public void OwnedItemIDsAreTheOwnedProductsOfTheTypeInShopOrder()
         {

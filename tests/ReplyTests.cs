@@ -40,10 +40,11 @@ namespace Tests
             Assert.Contains($"text _ojisanResultText \"{string.Format(Game.Text("ui_ojisan_result_title"), "Gonzo")}\"", seen);
             Assert.Contains("button SekkyouFeedbackController.Feedback 3\n", seen);
 
-            var screen = me.Run("tap SekkyouFeedbackController.Feedback 2\nwait 1\nscreen");
+            var screen = me.Run("tap SekkyouFeedbackController.Feedback 3\nwait 1\nscreen");
             Assert.DoesNotContain("[SekkyouFeedbackController]", screen);
+            Assert.Contains("text _goodCigaretteCount \"25\"", screen);
             var feedback = OnlyLecture(server)["feedback"];
-            Assert.Equal(3, (int)feedback["reply"]);
+            Assert.Equal(4, (int)feedback["reply"]);
             Assert.Equal(0, (int)feedback["good"]);
         }
 

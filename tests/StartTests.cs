@@ -120,7 +120,8 @@ namespace Tests
             var game = first.Return();
             game.Run("tap TutorialController.CheckTutorial settings");
             game.Listen();
-            game.Run("tap SettingPopupController.onLanguageClicked\ntap LanguagePopupController.SelectLanguage en\nwait 3.5");
+            game.Run("tap SettingPopupController.onLanguageClicked\ntap LanguagePopupController.SelectLanguage en");
+            game.Save();
             var screen = game.Restart().Run("wait 1.5\ntap TitleScene.OnPrivacyPolicyClicked\nscreen");
             Assert.Contains("url opened: https://lanvirix.com/privacy/en.html", screen);
         }

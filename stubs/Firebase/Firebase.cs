@@ -1,6 +1,7 @@
-// Stand-in for Firebase (Firebase, Firebase.Analytics, Firebase.Messaging): the dependency check,
-// Analytics events and the Messaging token. A plain stand-in: no Firebase service is reached;
-// events are printed and the device token is made up once and kept in device storage.
+// Stand-in for Firebase (Firebase, Firebase.Analytics, Firebase.Messaging, Firebase.Extensions): the
+// dependency check, Analytics events, the Messaging token and main-thread continuations. A plain
+// stand-in: no Firebase service is reached; events are printed and the device token is made up once
+// and kept in device storage.
 using System;
 using System.IO;
 using System.Linq;
@@ -67,6 +68,9 @@ namespace Firebase.Messaging
             remove => handlers -= value;
         }
 
+        /// <summary>The device's token, the one TokenReceived gives.</summary>
+        public static Task<string> GetTokenAsync() => Task.FromResult(DeviceToken());
+
         /// <summary>The token kept in device storage (file firebase_token), made on first use.</summary>
         static string DeviceToken()
         {
@@ -78,6 +82,24 @@ namespace Firebase.Messaging
             File.WriteAllText(path, token);
             Debug.Log("Firebase Messaging: new device token kept in " + path);
             return token;
+        }
+    }
+}
+
+namespace Firebase.Extensions
+{
+    public static class TaskExtension
+    {
+        /// <summary>Runs the continuation on the main thread, on the frame after the task ends.</summary>
+        public static Task ContinueWithOnMainThread<T>(this Task<T> task, Action<Task<T>> continuation)
+        {
+            var done = new TaskCompletionSource<bool>();
+            task.ContinueWith(t => Engine.Post(() =>
+            {
+                continuation(t);
+                done.SetResult(true);
+            }));
+            return done.Task;
         }
     }
 }

@@ -473,6 +473,7 @@ namespace GameServer
                 string me = Player.UserID;
                 if (lecture.LecturerUserID == me) throw new Refused("own_lecture");
                 if (lecture.FeedbackBy.ContainsKey(me)) throw new Refused("already_given");
+                if (type == 3) Pay(Int("superLikeCost"));
                 if (WriterOf(lecture) == me)
                 {
                     // The writer's reply: 1..4 hearts for Poor..Great, none for Ignore/Report.
@@ -485,10 +486,7 @@ namespace GameServer
                         case 0: lecture.Feedback.Bad++; break;
                         case 1: lecture.Feedback.Ok++; break;
                         case 2: lecture.Feedback.Good++; break;
-                        case 3:
-                            Pay(Int("superLikeCost"));
-                            lecture.Feedback.Great++;
-                            break;
+                        case 3: lecture.Feedback.Great++; break;
                     }
                 }
                 lecture.FeedbackBy[me] = type;
