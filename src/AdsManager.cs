@@ -97,7 +97,10 @@ public class AdsManager : MonoBehaviour
 				interstitial.Destroy();
 				interstitial = null;
 				StartCoroutine(RequestInterstitial(0f));
-				_onAdsDone(_success);
+				if (_onAdsDone != null)
+				{
+					_onAdsDone(_success);
+				}
 				break;
 			case Command.OpenReward:
 				mainController.PauseBGM();
@@ -105,7 +108,10 @@ public class AdsManager : MonoBehaviour
 			case Command.CloseReward:
 				// _success is true only if HandleRewardBasedVideoRewarded ran before the close was
 				// processed.
-				_onAdsDone(_success);
+				if (_onAdsDone != null)
+				{
+					_onAdsDone(_success);
+				}
 				mainController.ResumeBGM();
 				StartCoroutine(RequestRewardBasedVideo(0f));
 				break;
@@ -213,7 +219,7 @@ public class AdsManager : MonoBehaviour
 			_success = false;
 			interstitial.Show();
 		}
-		else
+		else if (doneCb != null)
 		{
 			doneCb(obj: false);
 		}

@@ -45,6 +45,9 @@ public class DataTransferPopupController : MonoBehaviour
 
     public void OpenSavePage()
     {
+        generateButton.SetActive(true);
+        readInputField.gameObject.SetActive(false);
+
         startContent.SetActive(false);
         saveContent.SetActive(true);
         

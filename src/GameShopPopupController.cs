@@ -35,6 +35,11 @@ public class GameShopPopupController : MonoBehaviour
         ModelManager.GetData<UserModel>().StateUpdated.AddListener(onUserUpdated);
     }
 
+    void OnDestroy()
+    {
+        ModelManager.GetData<UserModel>().StateUpdated.RemoveListener(onUserUpdated);
+    }
+
     public void Show(Action closeCallback)
     {
         _closeCallback = closeCallback;

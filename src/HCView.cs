@@ -16,6 +16,11 @@ public class HCView : MonoBehaviour
         updateView();
     }
 
+    void OnDestroy()
+    {
+        ModelManager.GetData<UserModel>().StateUpdated.RemoveListener(updateView);
+    }
+
     private void updateView()
     {
         _currencyText.text = ModelManager.GetData<UserModel>().TotalHC.ToString();

@@ -35,6 +35,12 @@ public class LevelIcon : MonoBehaviour
         ModelManager.GetData<UserModel>().UserDataChanged.AddListener(dataUpdated);
     }
 
+    void OnDestroy()
+    {
+        ModelManager.GetData<ConfigModel>().ConfigUpdated.RemoveListener(dataUpdated);
+        ModelManager.GetData<UserModel>().UserDataChanged.RemoveListener(dataUpdated);
+    }
+
     private void dataUpdated()
     {
         XP = ModelManager.GetData<UserModel>().XP;

@@ -309,8 +309,8 @@ public class MainController : MonoBehaviour
 				if (cigaretteView != null)
 				{
 					Model.Cigarette cigarette = cigaretteView.Cigarette;
-					// A listener is added on every frame the touch hits this view. Several
-					// listeners could fire OnClaimFinished more than once for the same cigarette.
+					// The touch can hit this view on several frames; the listener is added once.
+					cigaretteView.ClaimFinishEvent.RemoveListener(OnClaimFinished);
 					cigaretteView.ClaimFinishEvent.AddListener(OnClaimFinished);
 
 					if (cigarette.Type == Model.CigaretteType.Good)

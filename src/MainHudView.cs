@@ -61,6 +61,11 @@ public class MainHudView : MonoBehaviour {
 		updateView();
 	}
 
+	void	OnDestroy()
+	{
+		Model.ModelManager.GetData<Model.UserModel>().StateUpdated.RemoveListener(updateView);
+	}
+
 	// Update is called once per frame
 	void	Update()
 	{

@@ -23,8 +23,8 @@ public class NameChangeController : MonoBehaviour
     public void Show(Action onClose)
     {
         UserModel userModel = ModelManager.GetData<UserModel>();
-        // Added on every Show without removal, so repeated opens call OnChanged more than once per
-        // edit.
+        // Removed first, so repeated opens call OnChanged once per edit.
+        _nameInputfield.onEndEdit.RemoveListener(OnChanged);
         _nameInputfield.onEndEdit.AddListener(OnChanged);
         _nameInputfield.text = userModel.Nickname;
 

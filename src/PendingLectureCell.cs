@@ -69,11 +69,9 @@ public class PendingLectureCell : MonoBehaviour
         updateTimeText();
         
         ShopItemData shopItemData = ModelManager.GetData<MasterData>().GetShopItem(letter.Paper);
-        if (shopItemData != null) {
-            var name = shopItemData != null ? shopItemData.Key : "letter01";
-            Sprite letterSprite = Resources.Load<Sprite>(String.Format("letter/{0}", name));
-            _letterImage.sprite = letterSprite;
-        }
+        var name = shopItemData != null ? shopItemData.Key : "letter01";
+        Sprite letterSprite = Resources.Load<Sprite>(String.Format("letter/{0}", name));
+        _letterImage.sprite = letterSprite;
     }
 
     public void OnClaimClicked()

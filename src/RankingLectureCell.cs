@@ -40,12 +40,9 @@ public class RankingLectureCell : MonoBehaviour
         _scoreText.text = string.Format("x{0}", letter.Score);
         
         ShopItemData shopItemData = ModelManager.GetData<MasterData>().GetShopItem(letter.Paper);
-        // When the paper has no shop item the image keeps whatever sprite it had before.
-        if (shopItemData != null) {
-            var name = shopItemData != null ? shopItemData.Key : "letter01";
-            Sprite letterSprite = Resources.Load<Sprite>(string.Format("letter/{0}", name));
-            _letterImage.sprite = letterSprite;
-        }
+        var name = shopItemData != null ? shopItemData.Key : "letter01";
+        Sprite letterSprite = Resources.Load<Sprite>(string.Format("letter/{0}", name));
+        _letterImage.sprite = letterSprite;
     }
 
     public void OnWatchClicked()

@@ -106,8 +106,8 @@ public class SekkyouSimulator : MonoBehaviour
     {
         _isPlaying = false;
         _ojisanAnimation.timeScale = 1f;
-        _letterView.gameObject.SetActive(false);
         Reset();
+        _letterView.gameObject.SetActive(false);
     }
     
     /// <summary>
@@ -136,6 +136,9 @@ public class SekkyouSimulator : MonoBehaviour
             _ojisanAnimation.LateUpdate();
             _ojisanAnimation.timeScale = 0;
 
+            if (_commentIndex >= _letter.Comments.Length) {
+                return NextPhase();
+            }
             var comment = _letter.Comments[_commentIndex];
             _textIndex += 1;
             // comment.Length counts UTF-16 units, while the shown text is cut with
@@ -167,8 +170,8 @@ public class SekkyouSimulator : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows the letter centred (frame 5) and the full text of the current comment, or only its
-    /// first character when there are no comments.
+    /// Shows the letter centred (frame 5) and the full text of the current comment, or no text
+    /// when there are no comments.
     /// </summary>
     public void SetThumbnailFrame()
     {
@@ -177,6 +180,7 @@ public class SekkyouSimulator : MonoBehaviour
         if (_letter.Comments != null && _letter.Comments.Length > 0) {
             var comment = _letter.Comments[_commentIndex];
             _textIndex = comment.Length - 1;
+            _message.text = comment;
         }
         UpdateState();
     }

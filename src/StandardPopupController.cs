@@ -25,6 +25,11 @@ public class StandardPopupController : MonoBehaviour
         Model.ModelManager.GetData<Model.UserModel>().StateUpdated.AddListener(updateView);
     }
 
+    void OnDestroy()
+    {
+        Model.ModelManager.GetData<Model.UserModel>().StateUpdated.RemoveListener(updateView);
+    }
+
     public void SetModel(PopupModel model)
     {
         _model = model;

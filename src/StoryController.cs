@@ -304,10 +304,11 @@ public class StoryController : MonoBehaviour
                 Model.Letter letter = new Model.Letter();
                 letter.Message = item.Args1;
                 letter.Nickname = item.Args2;
-                int paperID = 201;
-                // If parsing fails, TryParse writes 0 to paperID, so the 201 default is replaced
-                // by 0, not kept.
-                int.TryParse(item.Args3, out paperID);
+                int paperID;
+                // An empty or non-numeric Args3 keeps the 201 default.
+                if (!int.TryParse(item.Args3, out paperID)) {
+                    paperID = 201;
+                }
                 letter.Paper = paperID;
 
                 _letterReadController.Show(letter, ()=> {

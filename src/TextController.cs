@@ -78,14 +78,13 @@ public class TextController : MonoBehaviour
         }
         else if (Input.GetMouseButtonDown(0))
         {
-            // A tap during typing makes the divide below go to infinity, which Clamp01 limits to
-            // 1, so the whole line shows at once.
+            // A tap during typing sets the wait to 0, so the whole line shows at once.
             timeUntilDisplay = 0;
         }
 
         // Example: 20 characters at 0.05 s give a 1 s line; after 0.5 s, 10 characters are shown.
-        // An empty line gives 0/0, which is NaN.
-        int displayCharacterCount = (int)(Mathf.Clamp01((Time.time - timeElapsed) / timeUntilDisplay) * currentText.Length);
+        // A zero wait (an empty line or a tap) shows the whole line rather than dividing by 0.
+        int displayCharacterCount = (int)((timeUntilDisplay > 0 ? Mathf.Clamp01((Time.time - timeElapsed) / timeUntilDisplay) : 1) * currentText.Length);
         if (displayCharacterCount != lastUpdateCharacter)
         {
             _audioSource.Play();

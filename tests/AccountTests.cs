@@ -150,6 +150,10 @@ namespace Tests
                 "tap DataTransferPopupController.GenerateCodeClicked\ntap StandardPopupController.Ok\nwait 0.5\nscreen");
             var code = Regex.Match(screen, "input Code \"([A-Z0-9]{16})\"").Groups[1].Value;
             Assert.Equal(16, code.Length);
+            // Opened again, the save page issues a new code.
+            screen = from.Run("tap DataTransferPopupController.Close\ntap MainController.ShowDataTransferPopup\ntap DataTransferPopupController.OpenSavePage\nscreen");
+            Assert.Contains("button DataTransferPopupController.GenerateCodeClicked", screen);
+            Assert.DoesNotContain("input Code", screen);
 
             var to = Game.Player(server, 0);
             to.Run("tap TutorialController.CheckTutorial settings");
@@ -183,6 +187,10 @@ namespace Tests
             File.WriteAllBytes(Path.Combine(s3, "Tuning2.bytes"), MessagePack.MessagePackSerializer.FromJson(tuning.ToString()));
             var game = new Game(server);
             Assert.Contains("The new tuning's warning", game.Run("wait 2\ntap TitleScene.OnStartClicked\nscreen"));
+            // A device that cannot write the file starts with the tuning it has.
+            var full = Game.NewFolder();
+            Directory.CreateDirectory(Path.Combine(full, "Tuning.bytes"));
+            Assert.Contains($"button TitleScene.OnStartClicked \"{Game.Text("ui_title_start")}\"\n", new Game(server, full).Run("wait 2\nscreen"));
             // Started again, the game reads the written file: nothing left to download.
             File.Delete(Path.Combine(s3, "Tuning2.bytes"));
             Assert.Contains("button TitleScene.OnStartClicked \"The new tuning's start\"", game.Restart().Run("wait 2\nscreen"));

@@ -36,6 +36,12 @@ namespace Tests
             var screen = me.Screen();
             Assert.Contains("button TutorialController.CheckTutorial claim", screen);
             Assert.DoesNotContain("text Count", screen);
+            // Its reminder follows the claim notification toggle.
+            me.Run("tap TutorialController.CheckTutorial settings");
+            me.Listen();
+            Assert.DoesNotContain("\nnotification 200 ", me.Run("tap SettingPopupController.OnNotificationClicked\nwait 0.3\ntoggle NotificationPopupController.claimNotificationToggle off\nscreen"));
+            Assert.Contains("\nnotification 200 in", me.Run("toggle NotificationPopupController.claimNotificationToggle on\nscreen"));
+            me.Run("tap NotificationPopupController.Close\ntap SettingPopupController.Close\nwait 0.5");
 
             screen = OpenPending(me);
             Assert.Contains("text _messageText \"Dear ojisan\"", screen);

@@ -19,12 +19,14 @@ namespace Tests
         public static string[] Pickables(string screen, string name) =>
             Regex.Matches(screen, $@"pickable: {name} at \((\S+), (\S+)\)").Select(m => m.Groups[1].Value + " " + m.Groups[2].Value).ToArray();
 
-        /// <summary>Picks the first cigarette on the ground, once there is one; returns the screen after.</summary>
+        /// <summary>Picks the first cigarette on the ground, once there is one, touched again where
+        /// it flies on the next frame (unless it has arrived); returns the screen after.</summary>
         public static string PickACigarette(Game game)
         {
             game.Until(s => Pickables(s, "Cigarette").Any(), seconds: 10);
-            var cigarette = Pickables(game.Run("wait 0.6\nscreen"), "Cigarette").First();
-            return game.Run($"touch {cigarette}\nwait 0.5\nscreen");
+            var ground = Pickables(game.Run("wait 0.6\nscreen"), "Cigarette");
+            var flying = Pickables(game.Run($"touch {ground[0]}\nscreen"), "Cigarette").Except(ground).FirstOrDefault();
+            return game.Run((flying == null ? "" : $"touch {flying}\n") + "wait 0.5\nscreen");
         }
 
         /// <summary>Edits the device's user.dat (LZ4 MessagePack) as a plain map.</summary>
@@ -299,13 +301,13 @@ namespace Tests
                 Assert.Equal(0, game.ApplyOfflineCigarettes(599));
                 Assert.Equal(5, game.GetPoolCigaretteCount());
                 Assert.True(game.CanAddCigarettes());
-                Assert.Equal(25, game.ApplyOfflineCigarettes(86400));
+                Assert.Equal(20, game.ApplyOfflineCigarettes(86400));
                 Assert.False(game.CanAddCigarettes());
 
                 var cigarette = new Cigarette(CigaretteType.Good);
                 game.RegisterCigaretteToPool(cigarette);
                 game.ObtainCigarette(cigarette);
-                Assert.Equal(29, game.GetPoolCigaretteCount());
+                Assert.Equal(24, game.GetPoolCigaretteCount());
                 Assert.Equal(1, user.GetEarnedHC());
             }
 

@@ -194,12 +194,17 @@ namespace Tests
             Assert.Equal(new[] {
                 "letter -4000 0", "letter -3000 100", "letter -2000 100", "letter -1000 100", "letter -500 100", "letter 0 3000",
                 "letter 500 100", "letter 1000 100", "letter 2000 100", "letter 3000 1000",
-                "says  100", "says ab 100", "says abc 1000", "says abc 100", "says d😀 100", "says d😀 1000", "letter -4000 100" }, steps);
+                "says  100", "says ab 100", "says abc 1000", "says abc 100", "says d😀 100", "says d😀 1000", "says  100" }, steps);
 
             sim.Play(true);
             var looped = Enumerable.Range(0, 18).Select(_ => Step(sim.NextFrame())).ToList();
             Assert.True(sim.IsPlaying());
             Assert.Equal(new[] { "letter -3000 100", "letter -2000 100" }, looped.Skip(16));
+
+            sim.SetLetter(new Letter { Comments = new string[0] });
+            sim.Play(false);
+            for (int i = 0; i < 12 && sim.IsPlaying(); i++) sim.NextFrame();
+            Assert.False(sim.IsPlaying());
         }
 
         static object Field(object target, string name) =>

@@ -149,10 +149,28 @@ namespace Tests
                 Assert.False(shop.HasPendingPurchases());
                 var state = Game.State(GameServer.Server.Folder);
                 Assert.Equal(30 + 55, (int)((JObject)state["players"]).Properties().Single().Value["hc"]);
+                // The confirmed receipt, still held, is not sent again.
+                shop.FinalizePendingPurchases(null, (error, message) => errors.Add(error));
+                Models.Frames();
 
                 shop.BuyProductID(AdsRemoval, null, (error, message) => errors.Add(error));
                 Models.Frames();
-                Assert.Equal(new[] { ShopModel.ShopError.NoPending, ShopModel.ShopError.PaymentDeclined }, errors);
+                Assert.Equal(new[] { ShopModel.ShopError.NoPending, ShopModel.ShopError.NoPending, ShopModel.ShopError.PaymentDeclined }, errors);
+
+                // Replayed at start before any call and refused by the server, it stays pending.
+                Game.Configure(GameServer.Server.Folder, new { iapItemList = new JObject() });
+                TestStore.Pay(Gems);
+                var thrown = new List<System.Exception>();
+                UnityEngine.Engine.ExceptionThrown += thrown.Add;
+                shop = new ShopModel();
+                Models.Frames(2);
+                UnityEngine.Engine.ExceptionThrown -= thrown.Add;
+                Assert.Empty(thrown);
+                Assert.True(shop.HasPendingPurchases());
+                Game.Configure(GameServer.Server.Folder, new { });
+                shop.FinalizePendingPurchases(null, null);
+                Models.Frames();
+                Assert.False(shop.HasPendingPurchases());
             }
 
             [Fact]

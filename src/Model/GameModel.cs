@@ -167,9 +167,8 @@ namespace Model
       // Replaces the count read on the line above. The result is offline seconds divided by fill
       // interval, e.g. 3000 s / 600 gives 5. A zero interval throws.
       count = (int)(time / config.PoolFillInterval);
-      // Only the number added is capped, not the total. A pool already at 20 with a cap of 25 can
-      // still gain 25 and end at 45.
-      var update = Mathf.Min(config.PoolCap, count);
+      // The total is capped: a pool already at 20 with a cap of 25 gains at most 5.
+      var update = Mathf.Min(config.PoolCap - _data.PoolCigarettesCount, count);
       _data.PoolCigarettesCount += update;
       return update;
     }

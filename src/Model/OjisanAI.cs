@@ -123,7 +123,7 @@ namespace Model
                     // At least one conversation must be available, or indexing an empty array
                     // throws.
                     int conversationIndex
-                        = Mathf.FloorToInt(conversations.Length * Random.value);
+                        = Random.Range(0, conversations.Length);
                     ConversationData conversation
                         = conversations[conversationIndex];
 

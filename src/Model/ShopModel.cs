@@ -127,11 +127,15 @@ namespace Model {
 			this._onSuccess = onSuccess;
 			this._onError = onError;
 
-			// Only the first consumable that has a receipt is sent to the server, then the method
-			// returns. Call it again for each further pending purchase.
+			// Only the first consumable that has a receipt not yet confirmed this session is sent to
+			// the server, then the method returns. Call it again for each further pending purchase.
 			foreach (string id in consumableIDs) {
 				var product = m_StoreController.products.WithID(id);
 				if (product.hasReceipt == false) {
+					continue;
+				}
+
+				if (completedTransactions.Contains(product.transactionID)) {
 					continue;
 				}
 
@@ -314,11 +318,13 @@ namespace Model {
 					// Recorded so HasPendingPurchases skips this receipt for the rest of the
 					// session.
 					completedTransactions.Add(product.transactionID);
-				} else {
+				} else if (_onError != null) {
 					_onError(ShopError.InvalidReceipt, string.Format("InvalidReceipt: FAIL", new object[0]));
 				}
 			}, (code) => {
-				_onError(ShopError.ServerError, string.Format("FailSyncReceipt: Error Code={0}", code));
+				if (_onError != null) {
+					_onError(ShopError.ServerError, string.Format("FailSyncReceipt: Error Code={0}", code));
+				}
 			});
 		}
 

@@ -343,9 +343,9 @@ namespace Model
             // On account change the equipped avatar and background come from the server, since the
             // local ones belong to the previous user.
             if (userIDChanged) {
-                this.UserDataChanged.Invoke();
                 _data.Local.Avatar = _data.Remote.Avatar;
                 _data.Local.BG = _data.Remote.BG;
+                this.UserDataChanged.Invoke();
             }
             _data.Local.FirstLaunch = false;     
             markDirty();

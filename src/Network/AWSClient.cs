@@ -245,20 +245,27 @@ namespace Network
                                     
                                     if (response.ResponseStream != null)
                                     {
-                                        using (var reader = new BinaryReader(response.ResponseStream)) {
-                                            // The whole stream is read at once, which relies on
-                                            // the stream reporting its length.
-                                            var bytes = reader.ReadBytes((int)response.ResponseStream.Length);
-                                            using (var fs = File.Create(Const.TuningFilepath)) {
-                                                fs.Write(bytes, 0, bytes.Length);
+                                        try {
+                                            using (var reader = new BinaryReader(response.ResponseStream)) {
+                                                // The whole stream is read at once, which relies on
+                                                // the stream reporting its length.
+                                                var bytes = reader.ReadBytes((int)response.ResponseStream.Length);
+                                                using (var fs = File.Create(Const.TuningFilepath)) {
+                                                    fs.Write(bytes, 0, bytes.Length);
+                                                }
+                                                ModelManager.GetData<MasterData>().Load(bytes);
+                                                // The file is written and loaded before the version is
+                                                // saved, so a failure part way through lets the next
+                                                // call try again.
+                                                ModelManager.GetData<UserModel>().SetTuningVersion(tuningVersion);
                                             }
-                                            ModelManager.GetData<MasterData>().Load(bytes);
-                                            // The file is written and loaded before the version is
-                                            // saved, so a failure part way through lets the next
-                                            // call try again.
-                                            ModelManager.GetData<UserModel>().SetTuningVersion(tuningVersion);
+                                            Debug.LogWarning($"Updated Tuning Data to Version = {tuningVersion}");
                                         }
-                                        Debug.LogWarning($"Updated Tuning Data to Version = {tuningVersion}");
+                                        catch (Exception e) {
+                                            // A failed read or write is a failed download: the
+                                            // request still succeeds with the old tuning data.
+                                            Debug.LogWarning(e);
+                                        }
                                     }
                                 }
                                 // Called even when the download fails, so the request still
