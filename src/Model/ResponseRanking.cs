@@ -1,39 +1,33 @@
-using Newtonsoft.Json;
-using MessagePack;
-
 namespace Model
 {
-    /// <summary>
-    /// A value copy of the response record, so later changes to the response do not affect it.
-    /// </summary>
-    public struct RankingPlayer
+    public struct ResponseRankingLecture
     {
+        [Newtonsoft.Json.JsonProperty(PropertyName = "rank")]
         public int Rank;
-        public string Name;
-        public int XP;
-        public int Avatar;
-        public int BG;
 
-        public RankingPlayer(ResponseRankingPlayer player)
-        {
-            this.Rank = player.Rank;
-            this.Name = player.Name;
-            this.XP = player.XP;
-            this.Avatar = player.Avatar;
-            this.BG = player.BG;
-        }
+        [Newtonsoft.Json.JsonProperty(PropertyName = "letter")]
+        public ResponseLetter Letter;
     }
 
-    public struct RankingLecture
+    public struct ResponseRankingPlayer
     {
+        [Newtonsoft.Json.JsonProperty(PropertyName = "rank")]
         public int Rank;
-        public Letter Letter;
 
-        public RankingLecture(ResponseRankingLecture lecture)
-        {
-            this.Rank = lecture.Rank;
-            // Ranking letters use LetterType.None because they belong to no local letter category.
-            this.Letter = new Letter(LetterType.None, lecture.Letter);
-        }
+        /// <summary>
+        /// The field is Name, but the wire key is "nickname". Search by the key when tracing server
+        /// data.
+        /// </summary>
+        [Newtonsoft.Json.JsonProperty(PropertyName = "nickname")]
+        public string Name;
+
+        [Newtonsoft.Json.JsonProperty(PropertyName = "xp")]
+        public int XP;
+
+        [Newtonsoft.Json.JsonProperty(PropertyName = "avatar")]
+        public int Avatar;
+
+        [Newtonsoft.Json.JsonProperty(PropertyName = "bg")]
+        public int BG;
     }
 }
