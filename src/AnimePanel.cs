@@ -15,12 +15,12 @@ public class AnimePanel : MonoBehaviour
     private GifController _gifController;
 
     private Letter _letter;
-    bool _gifScreeshotTaken;
+    bool _gifScreenshotTaken;
 
     // Use this for initialization
     void Start()
     {
-        _gifScreeshotTaken = false;
+        _gifScreenshotTaken = false;
     }
 
     public void SetLetter(Letter letter)
@@ -28,7 +28,7 @@ public class AnimePanel : MonoBehaviour
         _letter = letter;
         _gifController.SetLetter(letter);
         // A new letter needs a new capture, so the flag resets.
-        _gifScreeshotTaken = false;
+        _gifScreenshotTaken = false;
     }
 
     public void SetSkins(int bg, int avatar)
@@ -56,10 +56,10 @@ public class AnimePanel : MonoBehaviour
     public void TwitterShareClicked()
     {
         // The capture runs only once per letter; later clicks reuse the file at Const.GifFilepath.
-        if (!_gifScreeshotTaken)
+        if (!_gifScreenshotTaken)
         {
             _gifController.TakeScreenshot();
-            _gifScreeshotTaken = true;
+            _gifScreenshotTaken = true;
         }
 
         // Restart animation
@@ -97,10 +97,10 @@ public class AnimePanel : MonoBehaviour
 
     public void CommonShareClicked()
     {
-        if (!_gifScreeshotTaken)
+        if (!_gifScreenshotTaken)
         {
             _gifController.TakeScreenshot();
-            _gifScreeshotTaken = true;
+            _gifScreenshotTaken = true;
         }
 
         // Restart animation

@@ -85,13 +85,13 @@ public class CigaretteView : MonoBehaviour
         }
     }
 
-    public void Claim(Vector2 taregetPos)
+    public void Claim(Vector2 targetPos)
     {
         Vector3 pos = transform.position;
         // Constant speed that reaches the target in moveTime. For example, a 1-unit gap gives 4
         // units/s.
-        _vx = (taregetPos.x - pos.x) / moveTime;
-        _vy = (taregetPos.y - pos.y) / moveTime;
+        _vx = (targetPos.x - pos.x) / moveTime;
+        _vy = (targetPos.y - pos.y) / moveTime;
         _timer = moveTime;
         _state = State.Claiming;
     }

@@ -15,7 +15,7 @@ public class LetterSentPopupController : MonoBehaviour
     [SerializeField]
     ScreenshotController _screenshotController;
 
-    bool _screeshotTaken;
+    bool _screenshotTaken;
 
     Action _onClose;
 
@@ -25,7 +25,7 @@ public class LetterSentPopupController : MonoBehaviour
     {
         _letter = letter;
         // Reset on each Show so the first share of a new letter captures a fresh screenshot.
-        _screeshotTaken = false;
+        _screenshotTaken = false;
         gameObject.SetActive(true);
         _letterView.SetData(letter);
         _screenshotController.SetLetter(letter);
@@ -70,10 +70,10 @@ public class LetterSentPopupController : MonoBehaviour
     {
         // Only the first share per Show takes a screenshot; later shares reuse the file at
         // Const.ScreenshotFilepath.
-        if(!_screeshotTaken)
+        if(!_screenshotTaken)
         {
             _screenshotController.TakeScreenshot();
-            _screeshotTaken = true;
+            _screenshotTaken = true;
         }
 
         UserModel userModel = ModelManager.GetData<UserModel>();

@@ -34,8 +34,8 @@ public class LocalStorage<T> where T : new()
         {
             try
             {
-                byte[] bynaryData = File.ReadAllBytes(path);
-                var result = LZ4MessagePackSerializer.Deserialize<T>(bynaryData);
+                byte[] binaryData = File.ReadAllBytes(path);
+                var result = LZ4MessagePackSerializer.Deserialize<T>(binaryData);
                 return result;
             }
             catch (Exception e)
@@ -56,9 +56,9 @@ public class LocalStorage<T> where T : new()
 
         try
         {
-            var bynaryData = MessagePack.LZ4MessagePackSerializer.Serialize(data);
+            var binaryData = MessagePack.LZ4MessagePackSerializer.Serialize(data);
 
-            File.WriteAllBytes(path, bynaryData);
+            File.WriteAllBytes(path, binaryData);
         }
         catch (Exception e)
         {

@@ -127,7 +127,7 @@ public class MainController : MonoBehaviour
 	private GameSkins _gameSkins;
 	private Model.GameModel _gameModel;
 	private GameScene _activeScene;
-	private Model.CigaretteOjisanAction _activeCigareteAction;
+	private Model.CigaretteOjisanAction _activeCigaretteAction;
 	/// <summary>
 	/// Number of popups currently open. Zero means the home screen is free for taps and actions.
 	/// </summary>
@@ -388,7 +388,7 @@ public class MainController : MonoBehaviour
 		// Kept until the throw animation raises ThrowCigaretteEvent. throwCigarette reads it and
 		// then clears it.
 		case Model.ActionType.ThrowCigarette:
-			_activeCigareteAction = (Model.CigaretteOjisanAction)action;
+			_activeCigaretteAction = (Model.CigaretteOjisanAction)action;
 			ojisanController.ThrowCigarette();
 			break;
 
@@ -513,14 +513,14 @@ public class MainController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Needs _activeCigareteAction set by a ThrowCigarette action. It is null otherwise.
+	/// Needs _activeCigaretteAction set by a ThrowCigarette action. It is null otherwise.
 	/// </summary>
 	public void throwCigarette(Vector2 throwPosition)
 	{
 		CigaretteView cigaretteView = spawnCigarette(throwPosition);
 		Vector2 groundPos = this._gameModel.CalcGroundPos();
-		cigaretteView.Throw(_activeCigareteAction.Cigarette, groundPos);
-		_activeCigareteAction = null;
+		cigaretteView.Throw(_activeCigaretteAction.Cigarette, groundPos);
+		_activeCigaretteAction = null;
 		_audioDictionary.GetAudio("throw_cigarette").Play();
 	}
 

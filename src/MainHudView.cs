@@ -93,12 +93,12 @@ public class MainHudView : MonoBehaviour {
 		List<Model.Letter> lectures = userModel.GetPendingLectures();
 		if (lectures.Count > 0)
 		{
-			List<Model.Letter> clamableLectures = userModel.GetPendingCliamableLectures();
+			List<Model.Letter> claimableLectures = userModel.GetPendingClaimableLectures();
 			loveLetter.SetActive(true);
-			if (clamableLectures.Count > 0)
+			if (claimableLectures.Count > 0)
 			{
 				Text t = badge.GetComponentInChildren<Text>();
-				t.text = clamableLectures.Count.ToString();
+				t.text = claimableLectures.Count.ToString();
 				badge.SetActive(true);
 			}
 			else

@@ -98,7 +98,7 @@ public class NotificationManager : MonoBehaviour
             return;
         }
 
-        int timeTillFirstClaim = userData.TimeTillFirstsClaimableLecture();
+        int timeTillFirstClaim = userData.TimeTillFirstClaimableLecture();
 
         if (timeTillFirstClaim > 0) {
             // Seconds are converted to milliseconds, e.g. 90 s becomes 90,000 ms.

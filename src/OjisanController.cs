@@ -102,25 +102,25 @@ public class OjisanController : MonoBehaviour
     /// Only one-shot animations end an action; looping tracks also raise Complete on every cycle
     /// and are skipped.
     /// </summary>
-    private void handleSpineComplete(Spine.TrackEntry trackEntr)
+    private void handleSpineComplete(Spine.TrackEntry trackEntry)
     {
         if(_isIdle)
         {
             return;
         }
-        if(!trackEntr.Loop)
+        if(!trackEntry.Loop)
         {
-            if (trackEntr.Animation.Name == "letter_bird")
+            if (trackEntry.Animation.Name == "letter_bird")
             {
                 LetterReadEvent.Invoke();
             }
-            else if (trackEntr.Animation.Name == "show_phone")
+            else if (trackEntry.Animation.Name == "show_phone")
             {
                 // The phone and erohon intros hand over to a talking loop and stay non-idle until
                 // the text finishes.
                 _animation.state.SetAnimation(0, "phone_idle_talk", true);
             }
-            else if (trackEntr.Animation.Name == "show_erohon")
+            else if (trackEntry.Animation.Name == "show_erohon")
             {
                 _animation.state.SetAnimation(0, "erohon_idle", true);
             }

@@ -32,7 +32,7 @@ public class SekkyouSimulator : MonoBehaviour
         Talk,
     }
 
-    public struct LettterFrame
+    public struct LetterFrame
     {
         public int PosX;
         public int Delay;
@@ -42,17 +42,17 @@ public class SekkyouSimulator : MonoBehaviour
     /// Letter slide-in: x positions with per-frame delay in milliseconds; index 5 at x 0 holds for
     /// 3000 ms and is the frame the thumbnail uses.
     /// </summary>
-    private LettterFrame[] letterFrames = new LettterFrame[] {
-        new LettterFrame { PosX = -4000, Delay = 100 },
-        new LettterFrame { PosX = -3000, Delay = 100 },
-        new LettterFrame { PosX = -2000, Delay = 100 },
-        new LettterFrame { PosX = -1000, Delay = 100 },
-        new LettterFrame { PosX = -500, Delay = 100 },
-        new LettterFrame { PosX = 0, Delay = 3000 },
-        new LettterFrame { PosX = 500, Delay = 100 },
-        new LettterFrame { PosX = 1000, Delay = 100 },
-        new LettterFrame { PosX = 2000, Delay = 100 },
-        new LettterFrame { PosX = 3000, Delay = 1000 },
+    private LetterFrame[] letterFrames = new LetterFrame[] {
+        new LetterFrame { PosX = -4000, Delay = 100 },
+        new LetterFrame { PosX = -3000, Delay = 100 },
+        new LetterFrame { PosX = -2000, Delay = 100 },
+        new LetterFrame { PosX = -1000, Delay = 100 },
+        new LetterFrame { PosX = -500, Delay = 100 },
+        new LetterFrame { PosX = 0, Delay = 3000 },
+        new LetterFrame { PosX = 500, Delay = 100 },
+        new LetterFrame { PosX = 1000, Delay = 100 },
+        new LetterFrame { PosX = 2000, Delay = 100 },
+        new LetterFrame { PosX = 3000, Delay = 1000 },
     };
 
     public LetterView LetterView

@@ -80,11 +80,11 @@ public class StoryController : MonoBehaviour
     /// the show/hide actions also switch the idle mode, which decides the talk and idle loops used
     /// by later paragraphs.
     /// </summary>
-    private void handleSpineComplete(TrackEntry trackEntr)
+    private void handleSpineComplete(TrackEntry trackEntry)
     {
-        if (!trackEntr.Loop)
+        if (!trackEntry.Loop)
         {
-            switch (trackEntr.animation.name)
+            switch (trackEntry.animation.name)
             {
                 case "show_phone":
                     _mode = IdleMode.Phone;

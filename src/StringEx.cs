@@ -30,13 +30,13 @@ public static class StringEx {
         
         var sb = new StringBuilder(length);
         var max = startIndex + length;
-        var ator = StringInfo.GetTextElementEnumerator(str, startIndex);
-        while (ator.MoveNext()) {
+        var enumerator = StringInfo.GetTextElementEnumerator(str, startIndex);
+        while (enumerator.MoveNext()) {
             // An element that begins before max is taken whole even when it reaches past max.
             if (startIndex >= max) {
                 break;
             }
-            var s = ator.GetTextElement();
+            var s = enumerator.GetTextElement();
             startIndex += s.Length;
             // A start inside a pair or on a combining mark leaves an orphan element; those are
             // dropped until the first complete character.
@@ -44,8 +44,8 @@ public static class StringEx {
                 if (Char.IsLowSurrogate(s[0])) {
                     continue;
                 } else {
-                    var cate = Char.GetUnicodeCategory(s, 0);
-                    if (cate == UnicodeCategory.NonSpacingMark || cate == UnicodeCategory.SpacingCombiningMark || cate == UnicodeCategory.EnclosingMark) {
+                    var category = Char.GetUnicodeCategory(s, 0);
+                    if (category == UnicodeCategory.NonSpacingMark || category == UnicodeCategory.SpacingCombiningMark || category == UnicodeCategory.EnclosingMark) {
                         continue;
                     }
                 }

@@ -5,8 +5,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using Model;
 
-using Cryptp = System.Security.Cryptography;
-
 /// <summary>
 /// Seconds since the Unix epoch, read from the local device clock in UTC.
 /// </summary>
@@ -38,7 +36,7 @@ public class TitleScene : MonoBehaviour
         Failed
     }
 
-    private LoginState _logginState = LoginState.NotStarted;
+    private LoginState _loginState = LoginState.NotStarted;
 
     private bool _loginButtonClicked = false;
 
@@ -73,12 +71,12 @@ public class TitleScene : MonoBehaviour
 
         setButtonState(false);
 
-        _logginState = LoginState.Connecting;
+        _loginState = LoginState.Connecting;
 
         mainController.GameModel.Login(
             () => {
                 this.mainController.HideActivityBlocker();
-                this._logginState = LoginState.Success;
+                this._loginState = LoginState.Success;
 
                 // Covers a tap or a forced forward that arrived while the login was still
                 // connecting.
@@ -94,7 +92,7 @@ public class TitleScene : MonoBehaviour
             },
             (code) =>
             {
-                this._logginState = LoginState.Failed;
+                this._loginState = LoginState.Failed;
 
                 if (_branchCompleted)
                 {
@@ -120,7 +118,7 @@ public class TitleScene : MonoBehaviour
     /// </summary>
     public void OnBranchCompleted(bool forceforward)
     {
-        Debug.Log(string.Format("OnBranchCompleted {0} {1}", _logginState, forceforward));
+        Debug.Log(string.Format("OnBranchCompleted {0} {1}", _loginState, forceforward));
 
         this._forceforward = forceforward;
 
@@ -129,7 +127,7 @@ public class TitleScene : MonoBehaviour
             this.mainController.GameModel.SkipWelcomeMessage();
         }
 
-        switch (this._logginState)
+        switch (this._loginState)
         {
             default:
                 this.setButtonState(true);
@@ -187,13 +185,13 @@ public class TitleScene : MonoBehaviour
         };
 
         System.Action loginFunc = () => {
-            if (this._logginState == LoginState.Success)
+            if (this._loginState == LoginState.Success)
             {
                 MoveToGameScene();
             }else {
                 this._loginButtonClicked = true;
 
-                if (this._logginState == LoginState.Failed)
+                if (this._loginState == LoginState.Failed)
                 {
                     mainController.ShowActivityBlocker();
                     loginNetworkFunc.Invoke();

@@ -160,14 +160,14 @@ namespace Tests
             var user = Models.Fresh();
             ModelManager.GetData<ConfigModel>().ClaimTime = 100;
             long now = ServerTime.Now();
-            Assert.Equal(0, user.TimeTillFirstsClaimableLecture());
+            Assert.Equal(0, user.TimeTillFirstClaimableLecture());
             user.SentLecture(new Letter { LetterID = "due", RepliedAt = now - 100 });
-            Assert.Equal(0, user.TimeTillFirstsClaimableLecture());
+            Assert.Equal(0, user.TimeTillFirstClaimableLecture());
             user.SentLecture(new Letter { LetterID = "later", RepliedAt = now - 50 });
             user.SentLecture(new Letter { LetterID = "soon", RepliedAt = now - 90 });
 
-            Assert.Equal(new[] { "due" }, user.GetPendingCliamableLectures().Select(l => l.LetterID));
-            Assert.InRange(user.TimeTillFirstsClaimableLecture(), 9, 10);
+            Assert.Equal(new[] { "due" }, user.GetPendingClaimableLectures().Select(l => l.LetterID));
+            Assert.InRange(user.TimeTillFirstClaimableLecture(), 9, 10);
         }
 
         [Fact]

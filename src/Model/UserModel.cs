@@ -13,7 +13,7 @@ namespace Model
     /// </summary>
     public class UserModel : Network.IUserModel
     {
-        private bool _deviceTokenLoded;
+        private bool _deviceTokenLoaded;
         private bool _isDirty = false;
         /// <summary>
         /// Mixed into the earnings hash; changing it makes every existing save fail the check in
@@ -213,12 +213,12 @@ namespace Model
 
         public bool IsDeviceTokenLoaded()
         {
-            return _deviceTokenLoded;
+            return _deviceTokenLoaded;
         }
 
         public void SetDeviceToken(string deviceToken)
         {
-            _deviceTokenLoded = true;
+            _deviceTokenLoaded = true;
             _data.Local.DeviceToken = deviceToken;
             markDirty();
         }
@@ -405,7 +405,7 @@ namespace Model
         /// <summary>
         /// A lecture can be claimed once ClaimTime seconds have passed since it was replied to.
         /// </summary>
-        public List<Letter> GetPendingCliamableLectures()
+        public List<Letter> GetPendingClaimableLectures()
         {
             var now = ServerTime.Now();
             return _data.Local.PendingLectures.Where(
@@ -417,7 +417,7 @@ namespace Model
         /// Seconds until the soonest pending lecture can be claimed; 0 when none is waiting,
         /// including when some are already claimable.
         /// </summary>
-        public int TimeTillFirstsClaimableLecture()
+        public int TimeTillFirstClaimableLecture()
         {
             var config = ModelManager.GetData<ConfigModel>();
             var time = ServerTime.Now();

@@ -64,7 +64,7 @@ namespace Network
         public MaintainanceModeEvent MaintainanceModeEvent = new MaintainanceModeEvent();
 
         public static RegionEndpoint regionEndpoint = RegionEndpoint.USWest2;
-        public const string appicationARN = "SNS_APPLICATION_ARN_PLACEHOLDER";
+        public const string applicationARN = "SNS_APPLICATION_ARN_PLACEHOLDER";
         public const string awsIdentityPoolID = "COGNITO_IDENTITY_POOL_ID_PLACEHOLDER";
         public const string S3BucketName = "sekkyou-tuning";
         public const string TuningFileNameTemplate = "Tuning{0}.bytes";
@@ -161,7 +161,7 @@ namespace Network
                   ConfigVersion = configModel.Version,
                   DeviceToken = _user.GetDeviceToken(),
                   DeviceTokenLoaded = _user.IsDeviceTokenLoaded(),
-                  ApplicationARN = appicationARN,
+                  ApplicationARN = applicationARN,
                  };
             string jsonInput = JsonConvert.SerializeObject(lambdaInput);
 

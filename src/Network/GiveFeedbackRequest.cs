@@ -13,14 +13,13 @@ namespace Network
         {
         }
         
-        public void Send(string letterUserID, string lectuerUserID, string letterID, FeedbackType feedbackType, 
+        public void Send(string letterUserID, string lecturerUserID, string letterID, FeedbackType feedbackType, 
             Action<GiveFeedbackResponseData> successAction, Action<long> errorAction)
         {
             GiveFeedbackRequestData data;
             data.LetterID = letterID;
             data.LetterUserID = letterUserID;
-            // The parameter lectuerUserID is the lecturer's user ID and fills LecturerUserID.
-            data.LecturerUserID = lectuerUserID;
+            data.LecturerUserID = lecturerUserID;
             // The enum is sent as its integer value, so renumbering FeedbackType changes what the
             // server receives.
             data.FeedbackType = (int)feedbackType;
