@@ -155,17 +155,16 @@ public class NotificationManager : MonoBehaviour
         List<int> pnids = new List<int>();
 
         foreach (KeyValuePair<int, Dictionary<int, List<NotificationData>>> kvp in notifDict) {
-            Dictionary<int, List<NotificationData>> value = kvp.Value;
-            List<List<NotificationData>> allDays = new List<List<NotificationData>>();
+            List<List<NotificationData>> groups = new List<List<NotificationData>>();
 
-            foreach (KeyValuePair<int, List<NotificationData>> gender in value) {
-                allDays.Add(gender.Value);
+            foreach (KeyValuePair<int, List<NotificationData>> group in kvp.Value) {
+                groups.Add(group.Value);
             }
 
             // Range with int bounds excludes the maximum, so the index is always valid; an empty
             // inner dictionary would throw here.
-            int randomDayIndex = UnityEngine.Random.Range(0, allDays.Count);
-            List<NotificationData> notifications = allDays[randomDayIndex];
+            int randomGroupIndex = UnityEngine.Random.Range(0, groups.Count);
+            List<NotificationData> notifications = groups[randomGroupIndex];
 
             for (int i = 0; i < notifications.Count; i++) {
                 NotificationData notifData = notifications[i];

@@ -37,7 +37,7 @@ public class SekkyouPostController : MonoBehaviour
 
     void Start()
     {
-        _uiInput.onEndEdit.AddListener(onValueChanged);
+        _uiInput.onEndEdit.AddListener(onEndEdit);
     }
 
     public void Show(Letter letter, Action<bool, string[]> callback)
@@ -150,7 +150,7 @@ public class SekkyouPostController : MonoBehaviour
         return count;
     }
 
-    void onValueChanged(string text)
+    void onEndEdit(string text)
     {
         // Stores each edit so the send button reflects every page, not only the visible one.
         _comments[_currentIndex] = text;

@@ -326,9 +326,9 @@ public class StoryController : MonoBehaviour
 
                 _audioDictionary.GetAudio("shock").Play();
 
-                string variable = item.Args1;
-                string word = item.Args2;
-                _secretPopupController.Show(variable, word, () => {
+                string title = item.Args1;
+                string message = item.Args2;
+                _secretPopupController.Show(title, message, () => {
                     _isQueueItemActive = false;
                 });
                 break;

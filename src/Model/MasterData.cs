@@ -84,14 +84,14 @@ namespace Model
                     dict.Add(item.Day, new Dictionary<int, List<NotificationData>>());
                 }
 
-                var dict2 = dict[item.Day];
+                var groups = dict[item.Day];
 
-                if (!dict2.ContainsKey(item.Group))
+                if (!groups.ContainsKey(item.Group))
                 {
-                    dict2.Add(item.Group, new List<NotificationData>());
+                    groups.Add(item.Group, new List<NotificationData>());
                 }
 
-                var list = dict2[item.Group];
+                var list = groups[item.Group];
                 list.Add(item);
             }
             this.NotificationDictionary = dict;
@@ -168,7 +168,7 @@ namespace Model
             return items;
         }
 
-        public ConversationData GetConversationsByID(int id)
+        public ConversationData GetConversationByID(int id)
         {
             for (int i = 0; i < this.Conversations.Length; i++)
             {

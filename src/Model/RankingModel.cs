@@ -76,11 +76,11 @@ namespace Model
             {
                 System.Collections.Generic.List<RankingLecture> data = new System.Collections.Generic.List<RankingLecture>();
                 foreach (var entry in res.Entries) { data.Add(new RankingLecture(entry)); }
-                RankingLecture[] data2 = data.ToArray();
+                RankingLecture[] lectures = data.ToArray();
                 // The cache is filled only on success; a failed request leaves the earlier data
                 // and its time unchanged, so the next call asks the server again.
-                lectureRankingCache[timeType].SetData(data2);
-                cb(null, data2);
+                lectureRankingCache[timeType].SetData(lectures);
+                cb(null, lectures);
             }, (code) =>
             {
                 // The error code is dropped, and every failure reaches the callback as the same
@@ -105,9 +105,9 @@ namespace Model
                 System.Collections.Generic.List<RankingPlayer> data = new System.Collections.Generic.List<RankingPlayer>();
                 UnityEngine.Debug.Log($"res.Entries {res.Entries.Length}");
                 foreach (var entry in res.Entries) { data.Add(new RankingPlayer(entry)); }
-                RankingPlayer[] data2 = data.ToArray();
-                playerRankingCache[TimeType.All].SetData(data2);
-                cb(null, data2);
+                RankingPlayer[] players = data.ToArray();
+                playerRankingCache[TimeType.All].SetData(players);
+                cb(null, players);
             }, (code) =>
             {
                 cb(new System.Exception("Error"), null);

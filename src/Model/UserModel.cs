@@ -363,17 +363,17 @@ namespace Model
         /// </summary>
         public float CalcXPRatio(int xp)
         {
-            int nextLevel = ModelManager.GetData<ConfigModel>().GetLevel(xp);
-            float nextLevelFirstXP = ModelManager.GetData<ConfigModel>().LevelToXP(nextLevel - 1);
-            float nextNextLevelFirstXP = ModelManager.GetData<ConfigModel>().LevelToXP(nextLevel);    
-            return (xp - nextLevelFirstXP) / (nextNextLevelFirstXP - nextLevelFirstXP);
+            int level = ModelManager.GetData<ConfigModel>().GetLevel(xp);
+            float levelFirstXP = ModelManager.GetData<ConfigModel>().LevelToXP(level - 1);
+            float nextLevelFirstXP = ModelManager.GetData<ConfigModel>().LevelToXP(level);    
+            return (xp - levelFirstXP) / (nextLevelFirstXP - levelFirstXP);
         }
 
         public int NextLvXP()
         {
             // LevelToXP(Level) is the first XP of the next level, so this is the XP still needed.
-            int NextNextLevelFirstXP = ModelManager.GetData<ConfigModel>().LevelToXP(Level);
-            return NextNextLevelFirstXP - XP;
+            int nextLevelFirstXP = ModelManager.GetData<ConfigModel>().LevelToXP(Level);
+            return nextLevelFirstXP - XP;
         }
 
         public float CurrentXPRatio()
@@ -611,7 +611,7 @@ namespace Model
         public string[] GetConversationMessages(int conversationID)
         {
             var masterData = ModelManager.GetData<MasterData>();
-            var data = masterData.GetConversationsByID(conversationID);
+            var data = masterData.GetConversationByID(conversationID);
             var list = new List<string>();
             if (data != null) {
                 if (data.Conversation1 > 0) {
