@@ -148,8 +148,7 @@ public class AdsManager : MonoBehaviour
 	private AdRequest BuildAdRequest()
 	{
 		AdRequest.Builder builder = new AdRequest.Builder();
-		string[] testDeviceIDs = TestDeviceIDs;
-		foreach (string deviceId in testDeviceIDs)
+		foreach (string deviceId in TestDeviceIDs)
 		{
 			builder.AddTestDevice(deviceId);
 		}
@@ -221,7 +220,7 @@ public class AdsManager : MonoBehaviour
 		}
 		else if (doneCb != null)
 		{
-			doneCb(obj: false);
+			doneCb(false);
 		}
 	}
 

@@ -16,15 +16,14 @@ public class Analytics
         }
         if (data != null)
         {
-            Parameter[] tmp = new Parameter[data.Count];
-            var keys = data.Keys;
+            Parameter[] parameters = new Parameter[data.Count];
             int i = 0;
             foreach (var kv in data)
             {
-                tmp[i] = new Parameter(kv.Key, kv.Value);
+                parameters[i] = new Parameter(kv.Key, kv.Value);
                 ++i;
             }
-            FirebaseAnalytics.LogEvent(name, tmp);
+            FirebaseAnalytics.LogEvent(name, parameters);
         }
         else
         {

@@ -9,8 +9,7 @@ public static class Epoch
 	public static int Current()
 	{
 		DateTime dateTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-		int result = (int)(DateTime.UtcNow - dateTime).TotalSeconds;
-		return result;
+		return (int)(DateTime.UtcNow - dateTime).TotalSeconds;
 	}
 
 	/// <summary>
@@ -18,13 +17,11 @@ public static class Epoch
 	/// </summary>
 	public static int SecondsElapsed(int t1)
 	{
-		int value = Current() - t1;
-		return Mathf.Abs(value);
+		return Mathf.Abs(Current() - t1);
 	}
 
 	public static int SecondsElapsed(int t1, int t2)
 	{
-		int value = t1 - t2;
-		return Mathf.Abs(value);
+		return Mathf.Abs(t1 - t2);
 	}
 }

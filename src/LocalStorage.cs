@@ -35,8 +35,7 @@ public class LocalStorage<T> where T : new()
             try
             {
                 byte[] binaryData = File.ReadAllBytes(path);
-                var result = LZ4MessagePackSerializer.Deserialize<T>(binaryData);
-                return result;
+                return LZ4MessagePackSerializer.Deserialize<T>(binaryData);
             }
             catch (Exception e)
             {

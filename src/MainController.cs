@@ -478,7 +478,7 @@ public class MainController : MonoBehaviour
 
 		// The return value is ignored here. The whole pool count is spawned, so cigarettes from
 		// earlier sessions are recreated as well.
-		int payCigarettes = this._gameModel.ApplyOfflineCigarettes(userModel.ElapsedSinceLastSession);
+		this._gameModel.ApplyOfflineCigarettes(userModel.ElapsedSinceLastSession);
 		populateIdleCigarettes(this._gameModel.GetPoolCigaretteCount());
 	}
 
@@ -507,9 +507,7 @@ public class MainController : MonoBehaviour
 		GameObject cigaretteObj = Instantiate(_cigalettePrefab);
 		cigaretteObj.transform.SetParent(objectsRoot.transform, true);
 		cigaretteObj.transform.position = pos;
-		CigaretteView cigView = cigaretteObj.GetComponent<CigaretteView>();
-
-		return cigView;
+		return cigaretteObj.GetComponent<CigaretteView>();
 	}
 
 	/// <summary>
@@ -748,13 +746,13 @@ public class MainController : MonoBehaviour
 	public void ShowActivityBlocker()
 	{
 		_isActivityBlockerVisible = true;
-		activityBlocker.gameObject.SetActive(true);
+		activityBlocker.SetActive(true);
 	}
 
 	public void HideActivityBlocker()
 	{
 		_isActivityBlockerVisible = false;
-		activityBlocker.gameObject.SetActive(false);
+		activityBlocker.SetActive(false);
 	}
 
 	/// <summary>
@@ -810,7 +808,7 @@ public class MainController : MonoBehaviour
 	public void ShowRankingPopup()
 	{
 		_popupCount++;
-		this.rankingPopupController.GetComponent<RankingPopupController> ().Show (() => {
+		this.rankingPopupController.Show (() => {
 			_popupCount--;
 		});
 	}
@@ -818,7 +816,7 @@ public class MainController : MonoBehaviour
 	public void ShowUserSupportPopup(string message, string inputData)
 	{
 		_popupCount++;
-		this._userSupportPopupController.GetComponent<UserSupportPopup> ().Show (message, inputData, () => {
+		this._userSupportPopupController.Show (message, inputData, () => {
 			_popupCount--;
 		});
 	}
@@ -971,7 +969,7 @@ public class MainController : MonoBehaviour
 			_gameSkins.SetSkin(userModel.CurrentAvatar);
 		}
 
-		_audioDictionary.GetAudio("bgm").volume = (float) userModel.GetBGMVolume();
+		_audioDictionary.GetAudio("bgm").volume = userModel.GetBGMVolume();
 	}
 
 	public void PauseBGM()

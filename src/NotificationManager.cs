@@ -41,7 +41,6 @@ public class NotificationManager : MonoBehaviour
     /// </summary>
     public void SetEnergyFullLocalNotification()
     {
-        int timeToWaitInSeconds = 250;
         UserModel userData = ModelManager.GetData<UserModel>();
 
         if (!userData.GetFullNotification()) {
@@ -50,8 +49,8 @@ public class NotificationManager : MonoBehaviour
 
         ConfigModel configData = ModelManager.GetData<ConfigModel>();
         // The wait is the full pool refill time, e.g. PoolCap 10 × PoolFillInterval 300 s = 3000
-        // s, or 3,000,000 ms; the initial 250 is always replaced.
-        timeToWaitInSeconds = configData.PoolCap * configData.PoolFillInterval;
+        // s, or 3,000,000 ms.
+        int timeToWaitInSeconds = configData.PoolCap * configData.PoolFillInterval;
         long timeToWaitInMs = timeToWaitInSeconds * 1000;
         
         LocalNotification.SendNotification(

@@ -29,7 +29,7 @@ public class RankingPlayerCell : MonoBehaviour
         _rankText.text = string.Format(
             ModelManager.GetData<UserModel>().GetText("ui_rank_number"),
             rank
-        ).ToString();
+        );
         _lvText.text = ModelManager.GetData<ConfigModel>().GetLevel(xp).ToString();
         _loveText.text = xp.ToString();
 

@@ -50,11 +50,11 @@ public class RankingPopupController : MonoBehaviour
         for (int i = 0; i < tabButtons.Length; i++)
         {
             tabButtons[i].interactable = true;
-            tabViews[i].gameObject.SetActive(false);
+            tabViews[i].SetActive(false);
         }
 
         // The selected tab's button is disabled to mark it active.
-        tabViews[_currentTabIndex].gameObject.SetActive(true);
+        tabViews[_currentTabIndex].SetActive(true);
         tabButtons[_currentTabIndex].interactable = false;
     }
 

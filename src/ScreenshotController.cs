@@ -44,10 +44,9 @@ public class ScreenshotController : MonoBehaviour
 
         // Pre-fills white so any area the read below leaves untouched is white rather than
         // uninitialized.
-        var whiteColor = new Color(1f, 1f, 1f);
         var colors = _dstTexture.GetPixels();
         for (int i = 0; i < colors.Length; i++) {
-            colors[i] = whiteColor;
+            colors[i] = Color.white;
         }
         _dstTexture.SetPixels(colors);
         _dstTexture.Apply();

@@ -172,7 +172,6 @@ public class StoryController : MonoBehaviour
         originalBGM.Stop();
 
         _storyItemQueue.Clear();
-        string[] messages = new string[items.Count];
 
         for (int i = 0; i < items.Count; i++)
         {

@@ -7,7 +7,7 @@ public class URLImage : MonoBehaviour {
 	private Image _image;
 	// Use this for initialization
 	void Start () {
-		_image = GetComponent<Image>() as Image;
+		_image = GetComponent<Image>();
 	}
 
 	/// <summary>

@@ -163,10 +163,9 @@ namespace Model
     public int ApplyOfflineCigarettes(long time)
     {
       var config = ModelManager.GetData<ConfigModel>();
-      var count = _data.PoolCigarettesCount;
-      // Replaces the count read on the line above. The result is offline seconds divided by fill
-      // interval, e.g. 3000 s / 600 gives 5. A zero interval throws.
-      count = (int)(time / config.PoolFillInterval);
+      // Offline seconds divided by fill interval, e.g. 3000 s / 600 gives 5. A zero interval
+      // throws.
+      var count = (int)(time / config.PoolFillInterval);
       // The total is capped: a pool already at 20 with a cap of 25 gains at most 5.
       var update = Mathf.Min(config.PoolCap - _data.PoolCigarettesCount, count);
       _data.PoolCigarettesCount += update;

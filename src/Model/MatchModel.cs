@@ -39,8 +39,7 @@ namespace Model
         {
             bool ok = false;
 
-            bool b = Contains(id);
-            if (!b)
+            if (!Contains(id))
             {
                 list.Add(id);
                 _cache.Add(id);
@@ -208,8 +207,7 @@ namespace Model
 
             if (string.IsNullOrEmpty(this._userID))
             {
-                var pref = ModelManager.GetData<UserModel>();
-                this._userID = pref.GetUserID();
+                this._userID = ModelManager.GetData<UserModel>().GetUserID();
             }
 
             return _userID;

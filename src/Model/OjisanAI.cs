@@ -104,7 +104,7 @@ namespace Model
             ConfigModel configData = ModelManager.GetData<ConfigModel>();
             // The ad timer starts at the interval, so the timer check in canShowAds passes after
             // the first frame that advances it.
-            _adsTimer = (float)configData.AdsInterval;
+            _adsTimer = configData.AdsInterval;
         }
 
         public OjisanAction DecideAction()
@@ -391,9 +391,7 @@ namespace Model
         OjisanAction decideThrowAction()
         {
             // Every thrown cigarette is created as Good.
-            CigaretteType type = CigaretteType.Good;
-
-            Cigarette cigarette = new Cigarette(type);
+            Cigarette cigarette = new Cigarette(CigaretteType.Good);
             _gameModel.AddCigaretteToPool(cigarette);
 
             return new CigaretteOjisanAction(cigarette);

@@ -22,7 +22,7 @@ namespace Network
                     successAction(data);
                 } else {
                     UnityEngine.Debug.Log($"/claimLectureResult error={statusCode}");
-                    errorAction((long)statusCode);    
+                    errorAction(statusCode);    
                 }
             });
         }
