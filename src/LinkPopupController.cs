@@ -52,11 +52,11 @@ public class LinkPopupController : MonoBehaviour
     {
         GetComponent<Animation>().Play("ExitPopup");
         // Type 0 opens a store page, type 1 the review page; any other type only closes the popup.
-        if (_newsData.Type == 0)
+        if (_newsData.Type == (int)NewsType.Link)
         {
             LinkUtils.OpenAppPage(_newsData.IosID, _newsData.AndroidID, _newsData.IosURL, _newsData.AndroidURL);
         }
-        else if (_newsData.Type == 1)
+        else if (_newsData.Type == (int)NewsType.Review)
         {
             LinkUtils.OpenReviewPage();
         }

@@ -143,7 +143,7 @@ namespace Model
             {
                 // Type 0 store entries are hidden on a platform that has neither an ID nor a URL
                 // for it; other platforms never skip on this check.
-                if (item.Type == 0) // STORE
+                if (item.Type == (int)NewsType.Link) // STORE
                 {
                     // Android かつ ID も URL も指定されていなかったら出さない
                     if (Application.platform == RuntimePlatform.Android && string.IsNullOrEmpty(item.AndroidID) && string.IsNullOrEmpty(item.AndroidURL))
