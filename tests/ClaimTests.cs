@@ -133,7 +133,7 @@ namespace Tests
         }
     }
 
-    /// <summary>Rules of issue 12: levels, claimable lectures, rewards.</summary>
+    /// <summary>Rules of levels, claimable lectures and rewards.</summary>
     [Collection("Models")]
     public class ClaimRules
     {

@@ -227,7 +227,7 @@ namespace Tests
             }
         }
 
-        /// <summary>Rules of issue 13, on the models in this process.</summary>
+        /// <summary>Rules of the ojisan's actions and the cigarette pool, on the models in this process.</summary>
         [Collection("Models")]
         public class Rules
         {

@@ -101,7 +101,7 @@ namespace Tests
         }
     }
 
-    /// <summary>Rules of issue 11: syncing and the letters it brings.</summary>
+    /// <summary>Rules of syncing and the letters it brings.</summary>
     [Collection("Models")]
     public class SyncRules
     {

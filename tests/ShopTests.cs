@@ -91,7 +91,7 @@ namespace Tests
             Assert.DoesNotContain("SettingPopupController.OnAdsRemovalClicked", screen);
         }
 
-        /// <summary>Rules of issue 14, on the models in this process.</summary>
+        /// <summary>Rules of the store and its purchases, on the models in this process.</summary>
         [Collection("Models")]
         public class Rules
         {
